@@ -309,9 +309,7 @@ public class Background : MonoBehaviour
                 hsbColor.s = m_WhiteAndColorProceduralParams.m_Dust1_S;
                 hsbColor.b = m_WhiteAndColorProceduralParams.m_Dust1_B;
                 hsbColor.a = m_WhiteAndColorProceduralParams.m_Dust1_A;
-                // Dust 1 is coloured from hsbColorBack, which still holds the sky values set
-                // above; the Dust1 values written to hsbColor are not used here.
-                backgroundParam.m_DustSettings.m_DustList[0].GetComponent<ParticleSystem>().startColor = hsbColorBack.ToColor();
+                backgroundParam.m_DustSettings.m_DustList[0].GetComponent<ParticleSystem>().startColor = hsbColor.ToColor();
 
                 //dust 2
                 hsbColorBack.s = m_WhiteAndColorProceduralParams.m_Dust2_S;

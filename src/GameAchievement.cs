@@ -175,3 +175,49 @@ public class GameAchievement
 		}
 	}
 }
+
+/// <summary>
+/// The 30 goals, three a level in the order of GameAchievementManager.SetAchievements.
+/// </summary>
+public enum EGameAchievement
+{
+	ReachT2,
+	Sweep7,
+	Collect20Stars,
+	ReachT3,
+	TouchTheClouds,
+	Fever5s,
+	Score300T1,
+	Up5onT3,
+	Collect60Stars,
+	ReachT4,
+	FeverMode5X,
+	Score4000Points,
+	Do32Up,
+	ReachT3InFever,
+	Fever17s,
+	ReachT5,
+	ReachT2NoFever,
+	Score6000Points,
+	Do10CloudTouches,
+	Do5CloudTouchesInFever,
+	Do2CloudTouchT5,
+	ReachT7,
+	ReachT2NoUp,
+	Fever34s,
+	ReachT8,
+	Score17500Points,
+	Do10UpT1,
+	ReachT10,
+	FlyThroughT4InFever,
+	Do20CloudTouchesNotInFever,
+	LevelUp,
+	Invalid,
+}
+
+public enum EGameAchievementState
+{
+	HIDDEN,
+	REVEALED,
+	UNLOCKED,
+}

@@ -36,5 +36,6 @@ public class IAPPurchaser : MonoBehaviour, IUITransitionCondition
 
     public void Purchase ()
     {
+        Billing.Store.Purchase(m_ProductId, bPaid => (bPaid ? m_EventPurchaseSucceed : m_EventPurchaseFail)?.Invoke());
     }
 }

@@ -95,3 +95,10 @@ public abstract class IBackgroundLayer : MonoBehaviour
 
     public abstract void translate(float x, float y);
 }
+
+public enum eTranslateType
+{
+    None,
+    RelToCameraX,
+    RelToCameraXY,
+}

@@ -17,12 +17,14 @@ public class NetworkManager : MonoBehaviour
         l_Obj.GetComponent<NetworkView>().stateSynchronization = NetworkStateSynchronization.Unreliable;
         l_Obj.GetComponent<NetworkView>().observed = l_Obj.GetComponent<ShuttlePawn>();
         l_Obj.GetComponent<NetworkView>().viewID = Network.AllocateViewID();
+        GetComponent<NetworkView>().RPC("SetPlayerNetworkViewId", RPCMode.Others, l_Obj.GetComponent<NetworkView>().viewID);
     }
 
     /// <summary>
     /// Spawns the other player's shuttle bound to the given view ID, so its ShuttlePawn receives
     /// that player's state.
     /// </summary>
+    [RPC]
     void SetPlayerNetworkViewId (NetworkViewID viewID)
     {
         m_OtherPlayerShuttle = Instantiate(m_ShuttlePrefab);

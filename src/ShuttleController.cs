@@ -121,3 +121,9 @@ public class ShuttleController : MonoBehaviour
 
 	protected virtual void OnFeverStop() {} // On Fever stop -> crash in between jumps
 }
+
+public enum EControllerPauseReason
+{
+	WaitForPlayerStart,
+	WaitForSlopeInit,
+}

@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Plants a pooled object from its bank on its slope, and recolours the ones it has out.
+/// </summary>
+public class Spawner_Tree : ISpawnerFactory
+{
+	public float m_OffsetY = 0.0f;
+
+	List<PoolObject> m_Spawned = new List<PoolObject>();
+	Color m_Color = Color.white;
+	bool m_bColorSet = false;
+
+	public override bool Spawn(SpawnerFactoryArgument spawnArg)
+	{
+		PoolObject poolObject = GetPoolObject();
+		Transform objectTransform = poolObject.transform;
+		objectTransform.parent = spawnArg.slope.transform;
+		objectTransform.localPosition = new Vector3(spawnArg.position.x, spawnArg.position.y + m_OffsetY, m_OffsetZ);
+		objectTransform.localRotation = Quaternion.identity;
+
+		m_Spawned.RemoveAll(spawned => !spawned.enabled);
+		m_Spawned.Add(poolObject);
+		if (m_bColorSet)
+		{
+			SetColor(poolObject, m_Color);
+		}
+		return true;
+	}
+
+	public void UpdateColor(Color color)
+	{
+		m_Color = color;
+		m_bColorSet = true;
+		m_Spawned.RemoveAll(spawned => !spawned.enabled);
+		foreach (PoolObject spawned in m_Spawned)
+		{
+			SetColor(spawned, color);
+		}
+	}
+
+	void SetColor(PoolObject poolObject, Color color)
+	{
+		foreach (SpriteRenderer spriteRenderer in poolObject.GetComponentsInChildren<SpriteRenderer>(true))
+		{
+			spriteRenderer.color = color;
+		}
+	}
+}
