@@ -24,8 +24,8 @@ public static class Program
 		}
 
 		TextReader input = scriptPath != null ? new StreamReader(scriptPath) : Console.In;
-		Scenes.Boot(bMultiplayer);
 		Watcher watcher = new Watcher();
+		Scenes.Boot(bMultiplayer);
 		watcher.Check();
 
 		string line;
@@ -93,6 +93,18 @@ public static class Program
 				case "status":
 					Console.WriteLine(watcher.Status());
 					break;
+				case "peer":
+					// The other player of the networking stand-in.
+					switch (words[1])
+					{
+						case "host": NetworkHost.AddHost(words[2], 1); break;
+						case "join": NetworkHost.PlayerConnects(); break;
+						case "leave": NetworkHost.PlayerLeaves(); break;
+						case "lost": NetworkHost.ServerLost(); break;
+						case "score": UnityEngine.SocialPlatforms.SocialService.Scores.Add(new UnityEngine.SocialPlatforms.HeldScore(words[2], long.Parse(words[3]))); break;
+						default: throw new ArgumentException("unknown peer command " + words[1]);
+					}
+					break;
 				case "quit":
 					Engine.SendToAll("OnApplicationPause");
 					Engine.SendToAll("OnApplicationQuit");
@@ -101,7 +113,7 @@ public static class Program
 					throw new ArgumentException("unknown command " + words[0]);
 			}
 		}
-		catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
+		catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException || e is InvalidOperationException)
 		{
 			Console.WriteLine("! " + e.Message + " (skipped)");
 		}

@@ -400,9 +400,9 @@ public static class Scenes
 		param.m_SlopeDark = Params("Dark", Color.gray, ELevel.ProceduralSimple, trees);
 		param.m_SlopeLight = Params("Light", Color.white, ELevel.ProceduralSimple, trees);
 		background.m_BackgroundParams = new BackgroundParam[] { param };
-		background.m_MonochromeProceduralParams = new ProceduralParams { m_SlopeDark_B = 0.35f, m_SlopeLight_B = 0.6f, m_Sky_S = 0.3f, m_Dust1_S = 0.5f, m_Dust2_B = 0.8f };
+		background.m_MonochromeProceduralParams = new ProceduralParams { m_LightDark_S = 0.0f, m_LightLight_S = 0.0f, m_LightSky_S = 0.0f, m_SlopeDark_B = 0.35f, m_SlopeLight_B = 0.6f, m_Sky_S = 0.3f, m_Dust1_S = 0.5f, m_Dust2_B = 0.8f };
 		background.m_BicolorProceduralParams = new ProceduralParams { m_SlopeDark_B = 0.4f, m_LightLight_S = 0.5f, m_Sky_S = 0.4f, m_Dust2_S = 0.6f };
-		background.m_WhiteAndColorProceduralParams = new ProceduralParams { m_SlopeDark_S = 0.0f, m_SlopeLight_S = 0.0f, m_Sky_S = 0.5f, m_Dust1_S = 0.2f, m_Dust1_A = 0.5f };
+		background.m_WhiteAndColorProceduralParams = new ProceduralParams { m_SlopeDark_S = 0.0f, m_SlopeLight_S = 0.0f, m_LightSky_S = 0.0f, m_Sky_S = 0.5f, m_Dust1_S = 0.2f, m_Dust1_A = 0.5f };
 
 		// Sky: a texture layer moving almost with the camera, and its colour fade.
 		GameObject sky = Make("Sky", backgroundObject.transform);

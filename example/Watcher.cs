@@ -29,9 +29,14 @@ public class Watcher
 		return string.Format(CultureInfo.InvariantCulture, "#{0:X2}{1:X2}{2:X2}", Mathf.RoundToInt(color.r * 255), Mathf.RoundToInt(color.g * 255), Mathf.RoundToInt(color.b * 255));
 	}
 
+	public Watcher()
+	{
+		// Every load is shown, a restart of the same scene too.
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("Scene " + scene.name);
+	}
+
 	public void Check()
 	{
-		Show("scene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, "Scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 
 		foreach (TextMeshProUGUI text in UnityEngine.Object.FindObjectsOfType<TextMeshProUGUI>())
 		{
@@ -60,7 +65,7 @@ public class Watcher
 			Show("background", background.IsChanging() ? "changing" : "still",
 				background.IsChanging()
 				? "Background change: scheme " + Slope.InstanceMainSlope().slopeParams.m_ProceduralGenerationType + ", primary " + Colour(Slope.InstanceMainSlope().slopeParams.m_PrimaryColor)
-				: string.Format("Background: sky {0}, dark slope {1}, light slope {2}, shade {3}", Colour(param.m_Sky), Colour(param.m_SlopeDark.m_SharedMaterial.color), Colour(param.m_SlopeLight.m_SharedMaterial.color), Colour(param.m_SlopeMainShadeAbove)));
+				: string.Format("Background: {4}, sky {0}, dark slope {1}, light slope {2}, shade {3}", Colour(param.m_Sky), Colour(param.m_SlopeDark.m_SharedMaterial.color), Colour(param.m_SlopeLight.m_SharedMaterial.color), Colour(param.m_SlopeMainShadeAbove), Slope.InstanceMainSlope().slopeParams.m_ProceduralGenerationType));
 		}
 
 		int trees = 0, birds = 0;
@@ -76,6 +81,8 @@ public class Watcher
 		{
 			string playing = string.Join(" and ", new[] { music.m_Source1, music.m_Source2 }.Where(source => source.isPlaying).Select(source => source.clip.name));
 			Show("music", playing, "Music: " + (playing.Length > 0 ? playing : "silent"));
+			string clicks = string.Join(" and ", UnityEngine.Object.FindObjectsOfType<AudioEffect>().Select(effect => effect.m_AudioSource.clip.name));
+			Show("click", clicks.Length > 0 ? clicks : null, "Click sound: " + clicks);
 			Show("settings", music.bPlayMusic + " " + music.bPlayAmbient + " " + music.bPlayAudioEffect, "Sound settings: music " + (music.bPlayMusic ? "on" : "off") + ", ambient " + (music.bPlayAmbient ? "on" : "off") + ", effects " + (music.bPlayAudioEffect ? "on" : "off"));
 		}
 
@@ -98,8 +105,7 @@ public class Watcher
 			Animator animator = menu.GetComponent<Animator>();
 			Show(menu.name + "menu", animator.LastPlayed, "Menu " + menu.name + ": " + animator.LastPlayed);
 		}
-		foreach (string label in GUILayout.Labels)
-			Show("label", label, "Label: " + label);
+		Show("label", GUILayout.Labels.Count > 0 ? string.Join(" | ", GUILayout.Labels) : null, "Label: " + string.Join(" | ", GUILayout.Labels));
 	}
 
 	public string Status()

@@ -61,6 +61,8 @@ public class GMTimeRun : GameMode
 		eGameModeState = EGameModeState.Over;
 		Game.Instance().bListenToPlayerInput = false;
 		GameMusic.Instance().PauseGame();
+		// The shuttle stops where it is, so the finished run takes no more territory.
+		ShuttlePlayerController.Instance().Pause(EControllerPauseReason.GameOver);
 		ShuttlePlayerController.Instance().GameOver();
 
 		// The goals unlocked in this run are the unlocked ones with no step left.

@@ -183,6 +183,7 @@ public class GameMusic : MonoBehaviour
 		if(PlayerPrefs.HasKey("Ambient"))
 		{
 			m_bPlayAmbient = (PlayerPrefs.GetInt("Ambient") == 0) ? false : true;
+			m_ForestGameObject.SetActive(m_bPlayAmbient);
 		}
 
 		if(PlayerPrefs.HasKey("AudioEffect"))

@@ -126,4 +126,5 @@ public enum EControllerPauseReason
 {
 	WaitForPlayerStart,
 	WaitForSlopeInit,
+	GameOver,
 }

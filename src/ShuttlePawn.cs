@@ -283,7 +283,8 @@ public class ShuttlePawn : MonoBehaviour
 	private void Awake () 
 	{ 
 		m_Transform = GetComponent< Transform >();
-		m_TransformParent = m_Transform.parent;
+		// The other player's shuttle has no parent: it moves itself.
+		m_TransformParent = m_Transform.parent != null ? m_Transform.parent : m_Transform;
 		m_LastPosition = m_TransformParent.position;
 	}
 	
@@ -688,7 +689,7 @@ public class ShuttlePawn : MonoBehaviour
 			
 			Quaternion remoteRotation = Quaternion.identity;
 			float angleToRotate = Mathf.Atan2( vel.y, vel.x) * Mathf.Rad2Deg;
-			remoteRotation.eulerAngles = new Vector3(0.0f, 0.0f, Mathf.LerpAngle(m_Transform.rotation.z, angleToRotate, 0.5f ) );
+			remoteRotation.eulerAngles = new Vector3(0.0f, 0.0f, Mathf.LerpAngle(m_Transform.rotation.eulerAngles.z, angleToRotate, 0.5f ) );
 			
 			m_Transform.rotation = remoteRotation;
 		}

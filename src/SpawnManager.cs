@@ -39,7 +39,7 @@ public class SpawnManager : MonoBehaviour
 		if (!m_bActive || !m_Slope.bShowLayer || m_Factories.Length == 0)
 			return;
 
-		// A restarted slope begins again at its first keypoint.
+		// Spawns never go before the first keypoint, which moves when a hidden slope is shown.
 		m_NextSpawnX = Mathf.Max(m_NextSpawnX, m_Slope.Keypoints[0].position.x + 1.0f);
 
 		float slopeX = m_Slope.transform.position.x;

@@ -9,8 +9,6 @@ public class Spawner_Tree : ISpawnerFactory
 	public float m_OffsetY = 0.0f;
 
 	List<PoolObject> m_Spawned = new List<PoolObject>();
-	Color m_Color = Color.white;
-	bool m_bColorSet = false;
 
 	public override bool Spawn(SpawnerFactoryArgument spawnArg)
 	{
@@ -22,17 +20,13 @@ public class Spawner_Tree : ISpawnerFactory
 
 		m_Spawned.RemoveAll(spawned => !spawned.enabled);
 		m_Spawned.Add(poolObject);
-		if (m_bColorSet)
-		{
-			SetColor(poolObject, m_Color);
-		}
+		// A new tree wears its slope's colour.
+		SetColor(poolObject, spawnArg.slope.slopeParams.m_SharedMaterial.color);
 		return true;
 	}
 
 	public void UpdateColor(Color color)
 	{
-		m_Color = color;
-		m_bColorSet = true;
 		m_Spawned.RemoveAll(spawned => !spawned.enabled);
 		foreach (PoolObject spawned in m_Spawned)
 		{

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+/// <summary>
+/// Starts the game as the start does, with fresh saved settings and services, and keeps the log.
+/// </summary>
+public static class TestGame
+{
+	public static readonly List<string> Log = new List<string>();
+
+	public static void Boot(int seed = 1, bool bMultiplayer = false, bool bKeepPrefs = false)
+	{
+		if (!bKeepPrefs)
+			Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid() + ".prefs"));
+		PlayerPrefs.Reload();
+		SocialService.Reset();
+		NetworkHost.Reset();
+		UnityEngine.Analytics.Analytics.Events.Clear();
+		Billing.Store.ClearPaidForTest();
+		HedgehogTeam.EasyTouch.EasyTouch.FingerOverUI = false;
+		Log.Clear();
+		Engine.Log = Log.Add;
+		UnityEngine.Random.InitState(seed);
+		Scenes.Boot(bMultiplayer);
+	}
+
+	/// <summary>
+	/// Frames at 60 a second until the condition holds or the time is up; true when it held.
+	/// </summary>
+	public static bool RunUntil(Func<bool> condition, float maxSeconds)
+	{
+		for (int frame = Mathf.RoundToInt(maxSeconds * 60.0f); frame > 0; --frame)
+		{
+			if (condition())
+				return true;
+			Engine.Frame();
+		}
+		return condition();
+	}
+
+	/// <summary>
+	/// Plays a time run as a player would: a finger down on the way down the hills, up on the way
+	/// up.
+	/// </summary>
+	public static void Play(float seconds)
+	{
+		RunUntil(() =>
+		{
+			ShuttlePlayerController controller = ShuttlePlayerController.Instance();
+			// A waiting shuttle starts on a new touch, so the finger goes up and down there.
+			Input.SetMouseButton(0, controller.IsPausedBecause(EControllerPauseReason.WaitForPlayerStart) ? Engine.FrameCount % 2 == 0 : controller.Rigidbody.velocity.y < 0.0f);
+			return false;
+		}, seconds);
+		Input.SetMouseButton(0, false);
+	}
+
+	public static List<string> Errors()
+	{
+		return Log.FindAll(line => line.StartsWith("[Error]"));
+	}
+}
