@@ -11,10 +11,19 @@ public static class TestGame
 {
 	public static readonly List<string> Log = new List<string>();
 
+	/// <summary>
+	/// The saved settings of the tests go to a file of their own.
+	/// </summary>
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void UsePrefsFileOfTheTests()
+	{
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId + ".prefs"));
+	}
+
 	public static void Boot(int seed = 1, bool bMultiplayer = false, bool bKeepPrefs = false)
 	{
 		if (!bKeepPrefs)
-			Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid() + ".prefs"));
+			File.Delete(Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS_PATH"));
 		PlayerPrefs.Reload();
 		SocialService.Reset();
 		NetworkHost.Reset();
