@@ -55,6 +55,7 @@ public class Watcher
 			ShuttlePawn pawn = controller.Pawn;
 			Show("territory", pawn.NbLevels.ToString(), "Territory " + pawn.NbLevels + ", score " + ScoreManager.Singleton.LastScore());
 			Show("fever", pawn.bFeverActive ? "on" : "off", "Fever " + (pawn.bFeverActive ? "start" : "stop"));
+			Show("howl", controller.GetComponent<AudioSource>().isPlaying ? "howl" : null, "The wolf howls");
 			Show("state", mode.eGameModeState.ToString(), mode.eGameModeState == EGameModeState.Over ? "Game over: score " + ScoreManager.Singleton.LastScore() + ", territory " + pawn.NbLevels : "Mode " + mode.GetModeName() + " " + mode.eGameModeState);
 		}
 

@@ -148,14 +148,25 @@ namespace UnityEngine
 			{
 				m_Velocity += (Physics2D.gravity * m_GravityScale + m_Force / m_Mass) * dt;
 				if (m_Drag > 0) m_Velocity *= 1 / (1 + m_Drag * dt);
-				position += m_Velocity * dt;
 			}
 			m_Force = Vector2.zero;
+			var circles = new List<CircleCollider2D>();
+			float radius = float.MaxValue;
 			foreach (Collider2D c in gameObject.GetComponentsInChildren<Collider2D>())
 				if (c is CircleCollider2D circle && circle.m_Live && !circle.isTrigger && circle.attachedRigidbody == this)
+				{ circles.Add(circle); radius = Math.Min(radius, circle.WorldRadius); }
+			// Moves in sub-steps of at most half the smallest radius, so a body never sinks past
+			// the surface it hits (solid ground is never tunnelled through, as with continuous
+			// collision against static colliders).
+			int steps = moved || circles.Count == 0 ? 1 : Math.Max(1, (int)Math.Ceiling(m_Velocity.magnitude * dt / (radius * 0.5f)));
+			for (int step = 0; step < steps; step++)
+			{
+				if (!moved) position += m_Velocity * (dt / steps);
+				foreach (CircleCollider2D circle in circles)
 					for (int pass = 0; pass < 2; pass++)
 						foreach (Collider2D s in solids)
 							if (s.attachedRigidbody != this) PushOut(circle, s.WorldPoints());
+			}
 		}
 
 		// Moves the circle out of the polygon by the nearest edge; the velocity into the surface is lost.
