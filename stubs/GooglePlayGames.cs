@@ -11,8 +11,6 @@ namespace GooglePlayGames
 		public static bool DebugLogEnabled = false;
 		static readonly PlayGamesPlatform s_Instance = new PlayGamesPlatform();
 
-		public static PlayGamesPlatform Instance { get { return s_Instance; } }
-
 		/// Makes this the active platform: Social.* goes through it.
 		public static PlayGamesPlatform Activate()
 		{
@@ -45,7 +43,7 @@ namespace GooglePlayGames
 namespace GooglePlayGames.BasicApi
 {
 	// Named by the game's usings only.
-	public enum DataSource { ReadCacheOrNetwork, ReadNetworkOnly }
+	public enum DataSource { }
 }
 
 namespace GooglePlayGames.BasicApi.Multiplayer

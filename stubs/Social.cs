@@ -34,12 +34,11 @@ namespace UnityEngine
 
 namespace UnityEngine.SocialPlatforms
 {
-	public enum TimeScope { Today, Week, AllTime }
-	public enum UserScope { Global, FriendsOnly }
+	public enum TimeScope { Today }
+	public enum UserScope { Global }
 
 	public interface ILocalUser
 	{
-		string userName { get; }
 		bool authenticated { get; }
 		void Authenticate(Action<bool> callback);
 	}
@@ -58,7 +57,6 @@ namespace UnityEngine.SocialPlatforms
 		UserScope userScope { get; set; }
 		uint maxRange { get; }
 		IScore localUserScore { get; }
-		IScore[] scores { get; }
 		void LoadScores(Action<bool> callback);
 	}
 
@@ -141,7 +139,6 @@ namespace UnityEngine.SocialPlatforms
 	{
 		internal bool m_bAuthenticated;
 
-		public string userName { get { return SocialService.PlayerName; } }
 		public bool authenticated { get { return m_bAuthenticated; } }
 
 		/// Signs the local player in; fails while offline.
@@ -158,8 +155,7 @@ namespace UnityEngine.SocialPlatforms
 		public int rank { get; internal set; }
 	}
 
-	/// Ranks the held scores in its scope when loaded: each player's best, rank 1 the highest
-	/// (ties share a rank). FriendsOnly holds only the local player (the service knows no friends).
+	/// Ranks today's held scores when loaded: each player's best, rank 1 the highest (ties share a rank).
 	public class Leaderboard : ILeaderboard
 	{
 		public string id { get; set; }
@@ -167,27 +163,20 @@ namespace UnityEngine.SocialPlatforms
 		public UserScope userScope { get; set; }
 		public uint maxRange { get; private set; }
 		public IScore localUserScore { get; private set; }
-		public IScore[] scores { get; private set; }
-
-		public Leaderboard()
-		{
-			scores = new IScore[0];
-		}
 
 		public void LoadScores(Action<bool> callback)
 		{
 			SocialService.Answer(callback, () => {
 				if(SocialService.Offline || !SocialService.User.authenticated)
 					return false;
-				int l_Days = timeScope == TimeScope.Today ? 1 : (timeScope == TimeScope.Week ? 7 : int.MaxValue);
 				List<KeyValuePair<string, long>> l_Best = SocialService.Scores
-					.Where(s => s.daysAgo < l_Days && (userScope == UserScope.Global || s.player == SocialService.PlayerName))
+					.Where(s => s.daysAgo < 1) // Today
 					.GroupBy(s => s.player)
 					.Select(g => new KeyValuePair<string, long>(g.Key, g.Max(s => s.value)))
 					.OrderByDescending(p => p.Value).ToList();
-				scores = l_Best.Select(p => (IScore)new Score { userID = p.Key, value = p.Value, rank = 1 + l_Best.Count(o => o.Value > p.Value) }).ToArray();
-				maxRange = (uint)scores.Length;
-				localUserScore = scores.FirstOrDefault(s => s.userID == SocialService.PlayerName);
+				IScore[] l_Scores = l_Best.Select(p => (IScore)new Score { userID = p.Key, value = p.Value, rank = 1 + l_Best.Count(o => o.Value > p.Value) }).ToArray();
+				maxRange = (uint)l_Scores.Length;
+				localUserScore = l_Scores.FirstOrDefault(s => s.userID == SocialService.PlayerName);
 				return true;
 			});
 		}

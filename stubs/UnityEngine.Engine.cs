@@ -149,7 +149,7 @@ namespace UnityEngine
 			{
 				if (c.m_Destroyed) continue;
 				Disable(c);
-				if (c is MonoBehaviour mb) StopCoroutines(mb, co => true);
+				if (c is MonoBehaviour mb) StopCoroutines(mb);
 			}
 			Activate(on);
 		}
@@ -225,7 +225,7 @@ namespace UnityEngine
 		static void Kill(Component c)
 		{
 			if (c.m_Destroyed) return;
-			if (c is MonoBehaviour mb) StopCoroutines(mb, co => true);
+			if (c is MonoBehaviour mb) StopCoroutines(mb);
 			if (c.m_Awoken) c.OnEngineDestroy();
 			c.m_Destroyed = true;
 			if (c is MonoBehaviour b) { s_Behaviours.Remove(b); s_Sorted = null; }
@@ -257,7 +257,7 @@ namespace UnityEngine
 			object[] args = m.Param == null ? null : new[] { arg == null && m.Param.IsValueType ? Activator.CreateInstance(m.Param) : arg };
 			try
 			{
-				if (m.Method.Invoke(b, args) is IEnumerator e) StartCoroutine(b, e, null);
+				if (m.Method.Invoke(b, args) is IEnumerator e) StartCoroutine(b, e);
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			catch (ArgumentException e) { Debug.LogError("Failed to call function " + name + " of class " + b.GetType().Name + ": " + e.Message); }
@@ -282,7 +282,7 @@ namespace UnityEngine
 		}
 
 		// ---- coroutines
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (!owner.m_GameObject.activeInHierarchy || owner.m_Destroyed)
@@ -290,14 +290,14 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var c = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+			var c = new Coroutine { m_Owner = owner, m_Routine = routine };
 			s_Coroutines.Add(c);
 			Step(c);
 			return c;
 		}
-		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> match)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
-			foreach (Coroutine c in s_Coroutines) if (c.m_Owner == (object)owner && match(c)) c.m_Done = true;
+			foreach (Coroutine c in s_Coroutines) if (c.m_Owner == (object)owner) c.m_Done = true;
 		}
 		static void Step(Coroutine c)
 		{
@@ -310,7 +310,7 @@ namespace UnityEngine
 			catch (Exception e) { Debug.LogException(e); Finish(c); return; }
 			if (c.m_Done) return;
 			c.m_Frame = FrameCount;
-			c.m_Wait = y is IEnumerator nested ? StartCoroutine(c.m_Owner, nested, null) : y;
+			c.m_Wait = y is IEnumerator nested ? StartCoroutine(c.m_Owner, nested) : y;
 			if (y is WaitForSeconds w) c.m_ResumeTime = Time.s_Time + w.m_Seconds;
 			if (c.m_Wait is Coroutine child && child.m_Done) c.m_Wait = null;
 		}
@@ -342,7 +342,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour m_Owner;
 		internal IEnumerator m_Routine;
-		internal string m_MethodName;
 		internal object m_Wait;
 		internal int m_Frame;
 		internal float m_ResumeTime;
@@ -357,30 +356,26 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		internal static float s_Time, s_Delta, s_Unscaled, s_LevelLoad, s_FixedTime;
+		internal static float s_Time, s_Delta, s_LevelLoad, s_FixedTime;
 		internal static bool s_InFixed;
 		static readonly Stopwatch s_Clock = Stopwatch.StartNew();
 
 		public static float time => s_InFixed ? s_FixedTime : s_Time;
 		public static float deltaTime => s_InFixed ? fixedDeltaTime : s_Delta;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime => s_FixedTime;
-		public static float unscaledDeltaTime => s_Unscaled;
 		public static float timeScale { get; set; } = 1;
 		public static float timeSinceLevelLoad => Math.Max(0, time - s_LevelLoad);
-		public static int frameCount => Engine.FrameCount;
 		public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
 
 		internal static void BeginFrame(float dt)
 		{
-			s_Unscaled = dt;
 			s_Delta = dt * timeScale;
 			s_Time += s_Delta;
 		}
 		internal static void LevelLoaded() => s_LevelLoad = s_Time;
 		internal static void Reset()
 		{
-			s_Time = s_Delta = s_Unscaled = s_LevelLoad = s_FixedTime = 0;
+			s_Time = s_Delta = s_LevelLoad = s_FixedTime = 0;
 			s_InFixed = false;
 			timeScale = 1;
 			fixedDeltaTime = 0.02f;
@@ -399,44 +394,24 @@ namespace UnityEngine
 			return max > min ? s_Rng.Next(min, max) : min - s_Rng.Next(0, min - max);
 		}
 		public static float Range(float min, float max) => min + (max - min) * value;
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while (true)
-				{
-					var v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1) return v;
-				}
-			}
-		}
 	}
 
 	public static class Debug
 	{
 		static string Str(object m) => m == null ? "Null" : Convert.ToString(m, CultureInfo.InvariantCulture);
 		public static void Log(object message) => Engine.Log?.Invoke(Str(message));
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(CultureInfo.InvariantCulture, format, args));
-		public static void LogWarning(object message) => Engine.Log?.Invoke("[Warning] " + Str(message));
 		public static void LogError(object message) => Engine.Log?.Invoke("[Error] " + Str(message));
 		public static void LogException(Exception e) => LogError(e);
-		public static void Assert(bool condition, string message = null) { if (!condition) LogError("Assertion failed" + (message == null ? "" : ": " + message)); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
 	}
-
-	public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
 
 	public static class Application
 	{
 		public static string LastOpenedURL { get; set; }
-		public static bool isPlaying => true;
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static void OpenURL(string url)
 		{
 			LastOpenedURL = url;
 			Debug.Log("[OpenURL] " + url);
 		}
-		public static void Quit() => Engine.SendToAll("OnApplicationQuit");
 	}
 
 	public static class Screen
@@ -480,14 +455,8 @@ namespace UnityEngine
 			}
 		}
 		public static void SetInt(string key, int value) => Prefs[key] = value;
-		public static void SetFloat(string key, float value) => Prefs[key] = value;
-		public static void SetString(string key, string value) => Prefs[key] = value ?? "";
 		public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) => Prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-		public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 		public static bool HasKey(string key) => Prefs.ContainsKey(key);
-		public static void DeleteKey(string key) => Prefs.Remove(key);
-		public static void DeleteAll() => Prefs.Clear();
 		public static void Save()
 		{
 			var sb = new StringBuilder();
@@ -511,7 +480,6 @@ namespace UnityEngine
 		static Vector3 s_Mouse;
 		static readonly bool[] s_Held = new bool[3], s_Last = new bool[3], s_Down = new bool[3], s_Up = new bool[3];
 		public static Vector3 mousePosition => s_Mouse;
-		public static bool GetMouseButton(int button) => s_Held[button];
 		public static bool GetMouseButtonDown(int button) => s_Down[button];
 		public static bool GetMouseButtonUp(int button) => s_Up[button];
 		public static bool multiTouchEnabled { get; set; } = true;

@@ -17,10 +17,8 @@ namespace UnityEngine
 	{
 		[SerializeField] Color m_Color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		[SerializeField] Rect m_PixelInset;
-		[SerializeField] Texture m_Texture;
 		public Color color { get => m_Color; set => m_Color = value; }
 		public Rect pixelInset { get => m_PixelInset; set => m_PixelInset = value; }
-		public Texture texture { get => m_Texture; set => m_Texture = value; }
 		// The viewport position in pixels plus the pixel inset.
 		public override Rect GetScreenRect() => new Rect(Anchor.x + m_PixelInset.x, Anchor.y + m_PixelInset.y, m_PixelInset.width, m_PixelInset.height);
 	}
@@ -30,11 +28,9 @@ namespace UnityEngine
 		[SerializeField] string m_Text = "";
 		[SerializeField] int m_FontSize;
 		[SerializeField] Vector2 m_PixelOffset;
-		[SerializeField] Color m_Color = Color.white;
 		public string text { get => m_Text; set => m_Text = value ?? ""; }
 		public int fontSize { get => m_FontSize; set => m_FontSize = value; }
 		public Vector2 pixelOffset { get => m_PixelOffset; set => m_PixelOffset = value; }
-		public Color color { get => m_Color; set => m_Color = value; }
 		// Anchored upper left at the viewport position plus the pixel offset: text.Length * fontSize * 0.6 wide, fontSize high.
 		public override Rect GetScreenRect()
 		{
@@ -69,7 +65,6 @@ namespace UnityEngine
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	[Serializable]
@@ -78,18 +73,7 @@ namespace UnityEngine.Events
 		[NonSerialized] readonly List<UnityAction> m_Listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) => m_Listeners.Add(call);
 		public void RemoveListener(UnityAction call) => m_Listeners.Remove(call);
-		public void RemoveAllListeners() => m_Listeners.Clear();
 		public void Invoke() { foreach (UnityAction a in m_Listeners.ToArray()) a(); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0>
-	{
-		[NonSerialized] readonly List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) => m_Listeners.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => m_Listeners.Remove(call);
-		public void RemoveAllListeners() => m_Listeners.Clear();
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_Listeners.ToArray()) a(arg0); }
 	}
 }
 
@@ -110,16 +94,10 @@ namespace UnityEngine.UI
 	public class Text : Graphic
 	{
 		[SerializeField] string m_Text = "";
-		[SerializeField] int m_FontSize = 14;
 		public string text { get => m_Text; set => m_Text = value ?? ""; }
-		public int fontSize { get => m_FontSize; set => m_FontSize = value; }
 	}
 
-	public class Selectable : Behaviour
-	{
-		[SerializeField] bool m_Interactable = true;
-		public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-	}
+	public class Selectable : Behaviour { }
 
 	public class Button : Selectable
 	{
@@ -131,18 +109,17 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public int buildIndex { get; internal set; }
 	}
 
 	public static class SceneManager
 	{
 		static readonly List<(string name, Action build)> s_Scenes = new List<(string, Action)>();
-		static Scene s_Active = new Scene { buildIndex = -1, name = "" };
+		static Scene s_Active = new Scene { name = "" };
 		static int s_Pending = -1;
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
@@ -154,7 +131,6 @@ namespace UnityEngine.SceneManagement
 		}
 		public static Scene GetActiveScene() => s_Active;
 		public static void LoadScene(string name) => LoadScene(s_Scenes.FindIndex(s => s.name == name), name);
-		public static void LoadScene(int index) => LoadScene(index, "#" + index);
 		static void LoadScene(int index, string what)
 		{
 			if (index < 0 || index >= s_Scenes.Count)
@@ -174,30 +150,22 @@ namespace UnityEngine.SceneManagement
 			foreach (GameObject go in Engine.AllObjects())
 				if (!go.m_Destroyed && !go.m_IsAsset && !go.m_DontDestroyOnLoad && go.transform.parent == null) Object.DestroyImmediate(go);
 			Time.LevelLoaded();
-			s_Active = new Scene { name = s_Scenes[index].name, buildIndex = index };
+			s_Active = new Scene { name = s_Scenes[index].name };
 			s_Scenes[index].build?.Invoke();
 			sceneLoaded?.Invoke(s_Active, LoadSceneMode.Single);
 		}
 		internal static void Reset()
 		{
 			s_Pending = -1;
-			s_Active = new Scene { buildIndex = -1, name = "" };
+			s_Active = new Scene { name = "" };
 		}
 	}
 }
 
 namespace UnityEngine.Assertions
 {
-	// Failures log an error, as Unity's default (no exception).
+	// Named by the game's usings only.
 	public static class Assert
 	{
-		static void Fail(string what, string message) => Debug.LogError("Assertion failed. " + what + (message == null ? "" : "\n" + message));
-		public static void IsTrue(bool condition, string message = null) { if (!condition) Fail("Value was False", message); }
-		public static void IsNotNull(object value, string message = null) { if (IsNullish(value)) Fail("Value was Null", message); }
-		public static void AreEqual<T>(T expected, T actual, string message = null)
-		{
-			if (!EqualityComparer<T>.Default.Equals(expected, actual)) Fail("Values are not equal.\nExpected: " + expected + " == " + actual, message);
-		}
-		static bool IsNullish(object v) => v == null || (v is Object o && o == null);
 	}
 }

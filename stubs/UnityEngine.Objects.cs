@@ -7,16 +7,8 @@ using System.Reflection;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum Space { World, Self }
 
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-	[AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
 
 	public class Object
 	{
@@ -27,7 +19,6 @@ namespace UnityEngine
 		internal bool m_DestroyQueued;
 
 		public virtual string name { get => m_Name; set => m_Name = value; }
-		public int GetInstanceID() => m_Id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override bool Equals(object o) => o is Object other ? this == other : o == null && m_Destroyed;
 		public override int GetHashCode() => m_Id;
@@ -43,13 +34,9 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) => !IsNull(o);
 
 		// Instantiate: a copy made as Unity's serialization does (see Cloner).
-		public static Object Instantiate(Object original) => Cloner.Clone(original, null, null, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, position, rotation, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, position, rotation, parent);
-		public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, null, null, parent);
 		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, position, rotation, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, position, rotation, parent);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, null, null, parent);
 
 		public static void Destroy(Object obj) => Destroy(obj, 0);
@@ -61,7 +48,6 @@ namespace UnityEngine
 			Engine.QueueDestroy(obj, t);
 		}
 		public static void DestroyObject(Object obj) => Destroy(obj, 0);
-		public static void DestroyObject(Object obj, float t) => Destroy(obj, t);
 		public static void DestroyImmediate(Object obj) { if (obj != null) obj.DestroyNow(); }
 		internal virtual void DestroyNow() { m_Destroyed = true; }
 		// Instantiate of an asset that is not a game object (material, mesh...): its serialized fields copied.
@@ -101,10 +87,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool asset)
 		{
 			this.name = name;
@@ -127,7 +109,6 @@ namespace UnityEngine
 		public bool activeSelf => m_ActiveSelf;
 		public bool activeInHierarchy => !m_Destroyed && !m_IsAsset && ActiveChain;
 		internal bool ActiveChain => m_ActiveSelf && (m_Transform.parent == null || m_Transform.parent.gameObject.ActiveChain);
-		public bool CompareTag(string t) => tag == t;
 		public void SetActive(bool value)
 		{
 			if (m_ActiveSelf == value) return;
@@ -201,11 +182,6 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.LiveObjects()) if (go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.LiveObjects()) if (go.tag == tag && go.activeInHierarchy) return go;
-			return null;
-		}
 
 		internal override void DestroyNow() => Engine.DestroyGameObject(this);
 	}
@@ -222,14 +198,11 @@ namespace UnityEngine
 		public bool CompareTag(string t) => m_GameObject.tag == t;
 
 		public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-		public Component GetComponent(Type t) => m_GameObject.GetComponent(t);
 		public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
 
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-			m_GameObject.SendMessage(methodName, value, options);
 		public void SendMessage(string methodName, SendMessageOptions options) => m_GameObject.SendMessage(methodName, options);
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
 			m_GameObject.BroadcastMessage(methodName, parameter, options);
@@ -266,14 +239,13 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool m_Started;
-		public bool useGUILayout { get; set; } = true;
 
 		internal override void OnEngineAwake() => Engine.Call(this, "Awake");
 		internal override void OnEngineEnable() => Engine.Call(this, "OnEnable");
 		internal override void OnEngineDisable() => Engine.Call(this, "OnDisable");
 		internal override void OnEngineDestroy() => Engine.Call(this, "OnDestroy");
 
-		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
+		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
 			MethodInfo m = Engine.FindMethod(GetType(), methodName);
@@ -283,14 +255,8 @@ namespace UnityEngine
 				return null;
 			}
 			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-			return Engine.StartCoroutine(this, routine, methodName);
+			return Engine.StartCoroutine(this, routine);
 		}
-		public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.m_MethodName == methodName);
-		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.m_Routine == routine);
-		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
-		public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
-
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class Transform : Component
@@ -330,19 +296,6 @@ namespace UnityEngine
 
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount => m_Children.Count;
-		public Transform GetChild(int i) => m_Children[i];
-		public Transform Find(string path)
-		{
-			Transform t = this;
-			foreach (string part in path.Split('/'))
-			{
-				Transform found = null;
-				foreach (Transform c in t.m_Children) if (c.name == part) { found = c; break; }
-				if (found == null) return null;
-				t = found;
-			}
-			return t;
-		}
 
 		public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
 		public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
@@ -360,8 +313,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -375,15 +326,10 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
 		}
 
-		public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? rotation * t : t;
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
+		// Along the transform's own axes (Space.Self).
+		public void Translate(Vector3 t) => position += rotation * t;
+		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+		public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
 		internal void DetachFromParent() => SetParentRaw(null);
 		internal void SetParentRaw(Transform p) { m_Parent?.m_Children.Remove(this); m_Parent = p; p?.m_Children.Add(this); }
 	}

@@ -109,7 +109,7 @@ namespace UnityEngine
 	public class Rigidbody2D : Component
 	{
 		[SerializeField] bool m_IsKinematic;
-		[SerializeField] float m_GravityScale = 1, m_Mass = 1, m_Drag;
+		[SerializeField] float m_Mass = 1;
 		[SerializeField] RigidbodyInterpolation2D m_Interpolation;
 		Vector2 m_Velocity, m_Force;
 		Vector2? m_MoveTo;
@@ -117,9 +117,7 @@ namespace UnityEngine
 
 		public Rigidbody2D() { Physics2D.s_Bodies.Add(this); }
 		public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
-		public float gravityScale { get => m_GravityScale; set => m_GravityScale = value; }
 		public float mass { get => m_Mass; set => m_Mass = value; }
-		public float drag { get => m_Drag; set => m_Drag = value; }
 		public RigidbodyInterpolation2D interpolation { get => m_Interpolation; set => m_Interpolation = value; }
 		public Vector2 velocity { get => m_Velocity; set { m_Velocity = value; if (value.sqrMagnitude > 0) m_Sleeping = false; } }
 		public Vector2 position
@@ -135,8 +133,6 @@ namespace UnityEngine
 		}
 		public void MovePosition(Vector2 p) { m_MoveTo = p; m_Sleeping = false; }
 		public void Sleep() { m_Velocity = Vector2.zero; m_Force = Vector2.zero; m_Sleeping = true; }
-		public void WakeUp() => m_Sleeping = false;
-		public bool IsSleeping() => m_Sleeping;
 
 		internal void Step(float dt, List<Collider2D> solids)
 		{
@@ -144,11 +140,7 @@ namespace UnityEngine
 			bool moved = m_MoveTo.HasValue;
 			if (moved) { position = m_MoveTo.Value; m_MoveTo = null; } // reached during the step, the velocity is kept
 			if (m_IsKinematic) { if (!moved) position += m_Velocity * dt; m_Force = Vector2.zero; return; }
-			if (!moved)
-			{
-				m_Velocity += (Physics2D.gravity * m_GravityScale + m_Force / m_Mass) * dt;
-				if (m_Drag > 0) m_Velocity *= 1 / (1 + m_Drag * dt);
-			}
+			if (!moved) m_Velocity += (Physics2D.gravity + m_Force / m_Mass) * dt;
 			m_Force = Vector2.zero;
 			var circles = new List<CircleCollider2D>();
 			float radius = float.MaxValue;
@@ -200,22 +192,6 @@ namespace UnityEngine
 		public Rigidbody2D attachedRigidbody => gameObject.GetComponentInParent<Rigidbody2D>();
 		// World outline (polygon shapes) in the collider's transform.
 		internal virtual Vector2[] WorldPoints() => new Vector2[0];
-		public Bounds bounds
-		{
-			get
-			{
-				if (this is CircleCollider2D c)
-				{
-					float r = c.WorldRadius * 2;
-					return new Bounds(c.WorldCenter, new Vector3(r, r, 0));
-				}
-				Vector2[] pts = WorldPoints();
-				if (pts.Length == 0) return new Bounds(transform.position, Vector3.zero);
-				var b = new Bounds(pts[0], Vector3.zero);
-				foreach (Vector2 p in pts) b.Encapsulate(p);
-				return b;
-			}
-		}
 		internal bool Overlaps(Collider2D other)
 		{
 			if (this is CircleCollider2D a)

@@ -17,21 +17,19 @@ namespace UnityEngine
 	{
 		[SerializeField] AudioClip m_Clip;
 		[SerializeField] float m_Volume = 1;
-		[SerializeField] bool m_Loop, m_Mute;
+		[SerializeField] bool m_Loop;
 		bool m_Playing;
-		float m_Start, m_Offset, m_OneShotEnd = -1;
+		float m_Start, m_Offset;
 
 		public AudioClip clip { get => m_Clip; set => m_Clip = value; }
 		public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
 		public bool loop { get => m_Loop; set => m_Loop = value; }
-		public bool mute { get => m_Mute; set => m_Mute = value; }
 		static float Now => Time.s_Time;
 		float Length => m_Clip == null ? 0 : m_Clip.length;
 		public bool isPlaying
 		{
 			get
 			{
-				if (m_OneShotEnd > Now) return true;
 				if (!m_Playing) return false;
 				if (!m_Loop && Now - m_Start >= Length) m_Playing = false;
 				return m_Playing;
@@ -55,11 +53,7 @@ namespace UnityEngine
 			m_Start = Now + delay - m_Offset;
 			m_Offset = 0;
 		}
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1)
-		{
-			if (clip != null && isActiveAndEnabled) m_OneShotEnd = Math.Max(m_OneShotEnd, Now + clip.length);
-		}
-		public void Stop() { m_Playing = false; m_Offset = 0; m_OneShotEnd = -1; }
+		public void Stop() { m_Playing = false; m_Offset = 0; }
 		internal override void OnEngineDisable() => Stop();
 	}
 
@@ -69,7 +63,6 @@ namespace UnityEngine
 		readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
 		readonly List<(string name, string method, float delay)> m_Events = new List<(string, string, float)>();
-		public float speed { get; set; } = 1;
 		public string LastPlayed { get; private set; }
 
 		public void SetFloat(string name, float value) => m_Floats[name] = value;
@@ -82,7 +75,6 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) => m_Bools[name] = value;
 		public bool GetBool(string name) => m_Bools.TryGetValue(name, out bool v) && v;
 		public void SetTrigger(string name) { m_Bools[name] = true; Fire(name); }
-		public void ResetTrigger(string name) => m_Bools[name] = false;
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0) => Fire(stateName);
 
 		// Host: when that trigger is set or that state played, `method` is sent to this object `delay` s later.
@@ -127,21 +119,6 @@ namespace UnityEngine
 		}
 		public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value; }
 		public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-		internal virtual Bounds? LocalBounds => GetComponent<MeshFilter>()?.sharedMesh?.bounds;
-		// World box around the sprite's or mesh's bounds.
-		public Bounds bounds
-		{
-			get
-			{
-				if (!(LocalBounds is Bounds lb)) return new Bounds(transform.position, Vector3.zero);
-				Vector3 a = lb.min, b = lb.max;
-				var w = new Bounds(transform.TransformPoint(a), Vector3.zero);
-				w.Encapsulate(transform.TransformPoint(new Vector3(a.x, b.y, a.z)));
-				w.Encapsulate(transform.TransformPoint(new Vector3(b.x, a.y, b.z)));
-				w.Encapsulate(transform.TransformPoint(b));
-				return w;
-			}
-		}
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -151,11 +128,8 @@ namespace UnityEngine
 	{
 		[SerializeField] Sprite m_Sprite;
 		[SerializeField] Color m_Color = Color.white;
-		[SerializeField] bool m_FlipX;
 		public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
 		public Color color { get => m_Color; set => m_Color = value; }
-		public bool flipX { get => m_FlipX; set => m_FlipX = value; }
-		internal override Bounds? LocalBounds => m_Sprite?.bounds;
 	}
 
 	public class MeshFilter : Component
@@ -187,90 +161,45 @@ namespace UnityEngine
 		[SerializeField] int[] m_Triangles = new int[0];
 		[SerializeField] Vector2[] m_UV = new Vector2[0], m_UV2 = new Vector2[0];
 		[SerializeField] Color[] m_Colors = new Color[0];
-		[SerializeField] Vector3[] m_Normals = new Vector3[0];
-		[SerializeField] Bounds m_Bounds;
-		public bool IsDynamic { get; private set; }
 
-		public int vertexCount => m_Vertices.Length;
-		public Vector3[] vertices
-		{
-			get => (Vector3[])m_Vertices.Clone();
-			set
-			{
-				foreach (int i in m_Triangles)
-					if (i >= value.Length) { Debug.LogError("Mesh.vertices is too small. The supplied vertex array has less vertices than are referenced by the triangles array."); return; }
-				m_Vertices = (Vector3[])value.Clone();
-				RecalculateBounds();
-			}
-		}
-		public int[] triangles
-		{
-			get => (int[])m_Triangles.Clone();
-			set
-			{
-				if (value.Length % 3 != 0) { Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of 3."); return; }
-				foreach (int i in value)
-					if (i < 0 || i >= m_Vertices.Length) { Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices."); return; }
-				m_Triangles = (int[])value.Clone();
-			}
-		}
-		public Vector2[] uv { get => (Vector2[])m_UV.Clone(); set { if (Fits(value, "uv")) m_UV = (Vector2[])value.Clone(); } }
-		public Vector2[] uv2 { get => (Vector2[])m_UV2.Clone(); set { if (Fits(value, "uv2")) m_UV2 = (Vector2[])value.Clone(); } }
-		public Color[] colors { get => (Color[])m_Colors.Clone(); set { if (Fits(value, "colors")) m_Colors = (Color[])value.Clone(); } }
-		public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set { if (Fits(value, "normals")) m_Normals = (Vector3[])value.Clone(); } }
-		bool Fits(Array a, string what)
-		{
-			if (a.Length == 0 || a.Length == m_Vertices.Length) return true;
-			Debug.LogError("Mesh." + what + " is out of bounds. The supplied array needs to be the same size as the Mesh.vertices array.");
-			return false;
-		}
-		public Bounds bounds { get => m_Bounds; set => m_Bounds = value; }
+		public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])value.Clone(); }
+		public int[] triangles { get => (int[])m_Triangles.Clone(); set => m_Triangles = (int[])value.Clone(); }
+		public Vector2[] uv { get => (Vector2[])m_UV.Clone(); set => m_UV = (Vector2[])value.Clone(); }
+		public Vector2[] uv2 { get => (Vector2[])m_UV2.Clone(); set => m_UV2 = (Vector2[])value.Clone(); }
+		public Color[] colors { get => (Color[])m_Colors.Clone(); set => m_Colors = (Color[])value.Clone(); }
+
+		public Bounds bounds { get; private set; }
 
 		public void Clear()
 		{
 			m_Vertices = new Vector3[0]; m_Triangles = new int[0]; m_UV = new Vector2[0]; m_UV2 = new Vector2[0];
-			m_Colors = new Color[0]; m_Normals = new Vector3[0]; m_Bounds = default;
+			m_Colors = new Color[0]; bounds = default;
 		}
-		public void MarkDynamic() => IsDynamic = true;
+		public void MarkDynamic() { }
+		// The box around the vertices.
 		public void RecalculateBounds()
 		{
-			if (m_Vertices.Length == 0) { m_Bounds = default; return; }
-			var b = new Bounds(m_Vertices[0], Vector3.zero);
-			foreach (Vector3 v in m_Vertices) b.Encapsulate(v);
-			m_Bounds = b;
-		}
-		public void RecalculateNormals()
-		{
-			var n = new Vector3[m_Vertices.Length];
-			for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
+			if (m_Vertices.Length == 0) { bounds = default; return; }
+			Vector3 min = m_Vertices[0], max = m_Vertices[0];
+			foreach (Vector3 v in m_Vertices)
 			{
-				int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
-				Vector3 f = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
-				n[a] += f; n[b] += f; n[c] += f;
+				min = new Vector3(Mathf.Min(min.x, v.x), Mathf.Min(min.y, v.y), Mathf.Min(min.z, v.z));
+				max = new Vector3(Mathf.Max(max.x, v.x), Mathf.Max(max.y, v.y), Mathf.Max(max.z, v.z));
 			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			m_Normals = n;
+			bounds = new Bounds((min + max) * 0.5f, max - min);
 		}
-	}
-
-	public class Shader : Object
-	{
-		public static Shader Find(string name) => new Shader { name = name };
+		// No lighting here, so normals are not kept.
+		public void RecalculateNormals() { }
 	}
 
 	public class Material : Object
 	{
 		readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		[SerializeField] Texture m_MainTexture;
-		[SerializeField] Shader m_Shader;
 
-		public Material(Shader shader) { m_Shader = shader; name = shader?.name ?? ""; }
 		public Material(Material source)
 		{
 			name = source.name;
-			m_Shader = source.m_Shader;
-			m_MainTexture = source.m_MainTexture;
 			foreach (var kv in source.m_Floats) m_Floats[kv.Key] = kv.Value;
 			foreach (var kv in source.m_Colors) m_Colors[kv.Key] = kv.Value;
 		}
@@ -278,9 +207,7 @@ namespace UnityEngine
 		public Material(string name, Color color) { this.name = name; this.color = color; }
 		internal override Object CloneAsset() => new Material(this);
 
-		public Shader shader { get => m_Shader; set => m_Shader = value; }
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public Texture mainTexture { get => m_MainTexture; set => m_MainTexture = value; }
 		public void SetFloat(string name, float value) => m_Floats[name] = value;
 		public float GetFloat(string name) => m_Floats.TryGetValue(name, out float v) ? v : 0;
 		public void SetColor(string name, Color value) => m_Colors[name] = value;
@@ -289,15 +216,14 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		[SerializeField] internal int m_Width, m_Height;
-		public virtual int width { get => m_Width; set => m_Width = value; }
+		[SerializeField] internal int m_Height;
 		public virtual int height { get => m_Height; set => m_Height = value; }
 	}
 
 	public class Texture2D : Texture
 	{
 		Texture2D() { }
-		public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
+		public Texture2D(int width, int height) { m_Height = height; }
 	}
 
 	public class Sprite : Object
@@ -311,8 +237,6 @@ namespace UnityEngine
 			new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot, m_PixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
 		public Texture2D texture => m_Texture;
 		public Rect rect => m_Rect;
-		public float pixelsPerUnit => m_PixelsPerUnit;
-		public Vector2 pivot => new Vector2(m_Pivot.x * m_Rect.width, m_Pivot.y * m_Rect.height); // in pixels, as Unity
 		// In the sprite's local units: the rect's size over pixels per unit, placed around the pivot.
 		public Bounds bounds
 		{
@@ -327,7 +251,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		[SerializeField] bool m_Orthographic = true;
-		[SerializeField] float m_OrthographicSize = 5, m_Near = 0.3f, m_Far = 1000;
+		[SerializeField] float m_OrthographicSize = 5, m_Near = 0.3f;
 		[SerializeField] Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
 
 		// The first live active enabled camera tagged "MainCamera".
@@ -342,7 +266,6 @@ namespace UnityEngine
 		public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
 		public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
 		public float nearClipPlane { get => m_Near; set => m_Near = value; }
-		public float farClipPlane { get => m_Far; set => m_Far = value; }
 		public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
 		public float aspect => Screen.height == 0 ? 1 : Screen.width / (float)Screen.height;
 		public int pixelWidth => Screen.width;
@@ -356,12 +279,6 @@ namespace UnityEngine
 			var local = new Vector3((p.x / pixelWidth * 2 - 1) * half.x, (p.y / pixelHeight * 2 - 1) * half.y, p.z);
 			return transform.position + transform.rotation * local;
 		}
-		public Vector3 WorldToScreenPoint(Vector3 p)
-		{
-			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-			Vector2 half = HalfView;
-			return new Vector3((local.x / half.x + 1) / 2 * pixelWidth, (local.y / half.y + 1) / 2 * pixelHeight, local.z);
-		}
 	}
 
 	public class ParticleSystem : Component
@@ -374,6 +291,5 @@ namespace UnityEngine
 		public bool isPlaying => m_Playing && gameObject.activeInHierarchy;
 		public void Play() => m_Playing = true;
 		public void Stop() => m_Playing = false;
-		public void Clear() { }
 	}
 }
