@@ -38,6 +38,8 @@ public static class Program
 			if (!Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries), watcher))
 				return 0;
 		}
+		// The end of the input is the app's quit.
+		Run(new[] { "quit" }, watcher);
 		return 0;
 	}
 
@@ -97,7 +99,7 @@ public static class Program
 					// The other player of the networking stand-in.
 					switch (words[1])
 					{
-						case "host": NetworkHost.AddHost(words[2], 1); break;
+						case "host": NetworkHost.AddHost(words[2], 1, null, MasterGame.Instance().m_NetworkManagerPrefab); break;
 						case "join": NetworkHost.PlayerConnects(); break;
 						case "leave": NetworkHost.PlayerLeaves(); break;
 						case "lost": NetworkHost.ServerLost(); break;

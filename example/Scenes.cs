@@ -256,7 +256,9 @@ public static class Scenes
 		gameMusic.m_Musics = new AudioClip[] { AudioClip.Create("Track1", 95.0f), AudioClip.Create("Track2", 120.0f), AudioClip.Create("Track3", 80.0f) };
 		gameMusic.m_AudioOnUpAsButton = new AudioClip[] { AudioClip.Create("Click1", 0.2f), AudioClip.Create("Click2", 0.25f) };
 		gameMusic.m_ForestGameObject = Make("Forest", music.transform);
-		Audio(gameMusic.m_ForestGameObject, "ForestAmbient", 60.0f).loop = true;
+		AudioSource forest = Audio(gameMusic.m_ForestGameObject, "ForestAmbient", 60.0f);
+		forest.loop = true;
+		forest.playOnAwake = true;
 		gameMusic.m_AudioEffectPrefab = s_Prefabs["AudioEffect"];
 
 		Add<GameAchievementManager>(Make("GameAchievementManager", game.transform));
@@ -402,7 +404,7 @@ public static class Scenes
 		background.m_BackgroundParams = new BackgroundParam[] { param };
 		background.m_MonochromeProceduralParams = new ProceduralParams { m_LightDark_S = 0.0f, m_LightLight_S = 0.0f, m_LightSky_S = 0.0f, m_SlopeDark_B = 0.35f, m_SlopeLight_B = 0.6f, m_Sky_S = 0.3f, m_Dust1_S = 0.5f, m_Dust2_B = 0.8f };
 		background.m_BicolorProceduralParams = new ProceduralParams { m_SlopeDark_B = 0.4f, m_LightLight_S = 0.5f, m_Sky_S = 0.4f, m_Dust2_S = 0.6f };
-		background.m_WhiteAndColorProceduralParams = new ProceduralParams { m_SlopeDark_S = 0.0f, m_SlopeLight_S = 0.0f, m_LightSky_S = 0.0f, m_Sky_S = 0.5f, m_Dust1_S = 0.2f, m_Dust1_A = 0.5f };
+		background.m_WhiteAndColorProceduralParams = new ProceduralParams { m_SlopeDark_S = 0.0f, m_SlopeLight_S = 0.0f, m_LightSky_S = 0.0f, m_Sky_S = 0.5f, m_Dust1_S = 0.0f, m_Dust1_A = 0.5f };
 
 		// Sky: a texture layer moving almost with the camera, and its colour fade.
 		GameObject sky = Make("Sky", backgroundObject.transform);
@@ -521,6 +523,18 @@ public static class Scenes
 		return menu;
 	}
 
+	static void ShopButton<T>(string name, Transform parent, string productId) where T : IAPPurchaser
+	{
+		GameObject shop = MakeButton(name, parent, null).gameObject;
+		T purchaser = Add<T>(shop);
+		purchaser.m_ProductId = productId;
+		purchaser.m_EventPurchaseSucceed = new UnityEngine.Events.UnityEvent();
+		purchaser.m_EventPurchaseSucceed.AddListener(() => Debug.Log("[Shop] purchase succeeded: " + purchaser.m_ProductId));
+		purchaser.m_EventPurchaseFail = new UnityEngine.Events.UnityEvent();
+		purchaser.m_EventPurchaseFail.AddListener(() => Debug.Log("[Shop] purchase failed: " + purchaser.m_ProductId));
+		shop.GetComponent<Button>().onClick.AddListener(() => purchaser.Purchase());
+	}
+
 	static void BuildMenus(GameObject ui)
 	{
 		// Settings toggles, sign-in rank and shop
@@ -539,14 +553,13 @@ public static class Scenes
 
 		Add<RankFinder>(Add<Text>(Make("RankText", ui.transform)).gameObject);
 
-		GameObject shop = MakeButton("ShopBtn", ui.transform, null).gameObject;
-		IAPPurchaserBtnShop purchaser = Add<IAPPurchaserBtnShop>(shop);
-		purchaser.m_ProductId = "full_game";
-		purchaser.m_EventPurchaseSucceed = new UnityEngine.Events.UnityEvent();
-		purchaser.m_EventPurchaseSucceed.AddListener(() => Debug.Log("[Shop] purchase succeeded: " + purchaser.m_ProductId));
-		purchaser.m_EventPurchaseFail = new UnityEngine.Events.UnityEvent();
-		purchaser.m_EventPurchaseFail.AddListener(() => Debug.Log("[Shop] purchase failed: " + purchaser.m_ProductId));
-		shop.GetComponent<Button>().onClick.AddListener(() => purchaser.Purchase());
+		// The mode buttons reach the modes through listeners kept in the scene.
+		MakeButton("TimeRunBtn", ui.transform, () => GameModeManager.Singleton.GoToTimeRun());
+		MakeButton("InfiniteRunBtn", ui.transform, () => GameModeManager.Singleton.GoToInfiniteRun());
+		MakeButton("TutoBtn", ui.transform, () => GameModeManager.Singleton.GoToTuto());
+
+		ShopButton<IAPPurchaserBtnShop>("ShopBtn", ui.transform, "full_game");
+		ShopButton<IAPPurchaserSimple>("SimpleShopBtn", ui.transform, "remove_ads");
 
 		// Legacy GUI menus, driven by the InputManager through the camera's GUILayer.
 		Add<InputManager>(Make("InputManager", ui.transform));

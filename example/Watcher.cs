@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -56,7 +57,7 @@ public class Watcher
 			Show("territory", pawn.NbLevels.ToString(), "Territory " + pawn.NbLevels + ", score " + ScoreManager.Singleton.LastScore());
 			Show("fever", pawn.bFeverActive ? "on" : "off", "Fever " + (pawn.bFeverActive ? "start" : "stop"));
 			Show("howl", controller.GetComponent<AudioSource>().isPlaying ? "howl" : null, "The wolf howls");
-			Show("state", mode.eGameModeState.ToString(), mode.eGameModeState == EGameModeState.Over ? "Game over: score " + ScoreManager.Singleton.LastScore() + ", territory " + pawn.NbLevels : "Mode " + mode.GetModeName() + " " + mode.eGameModeState);
+			Show("state", mode.GetModeName() + " " + mode.eGameModeState, mode.eGameModeState == EGameModeState.Over ? "Game over: score " + ScoreManager.Singleton.LastScore() + ", territory " + pawn.NbLevels : "Mode " + mode.GetModeName() + " " + mode.eGameModeState);
 		}
 
 		Background background = Background.Instance();
@@ -81,7 +82,8 @@ public class Watcher
 		if (music != null)
 		{
 			string playing = string.Join(" and ", new[] { music.m_Source1, music.m_Source2 }.Where(source => source.isPlaying).Select(source => source.clip.name));
-			Show("music", playing, "Music: " + (playing.Length > 0 ? playing : "silent"));
+			string ambient = music.m_ForestGameObject.GetComponent<AudioSource>().isPlaying ? "ambient playing" : "ambient silent";
+			Show("music", playing + ambient, "Music: " + (playing.Length > 0 ? playing : "silent") + ", " + ambient);
 			string clicks = string.Join(" and ", UnityEngine.Object.FindObjectsOfType<AudioEffect>().Select(effect => effect.m_AudioSource.clip.name));
 			Show("click", clicks.Length > 0 ? clicks : null, "Click sound: " + clicks);
 			Show("settings", music.bPlayMusic + " " + music.bPlayAmbient + " " + music.bPlayAudioEffect, "Sound settings: music " + (music.bPlayMusic ? "on" : "off") + ", ambient " + (music.bPlayAmbient ? "on" : "off") + ", effects " + (music.bPlayAudioEffect ? "on" : "off"));
@@ -106,7 +108,9 @@ public class Watcher
 			Animator animator = menu.GetComponent<Animator>();
 			Show(menu.name + "menu", animator.LastPlayed, "Menu " + menu.name + ": " + animator.LastPlayed);
 		}
-		Show("label", GUILayout.Labels.Count > 0 ? string.Join(" | ", GUILayout.Labels) : null, "Label: " + string.Join(" | ", GUILayout.Labels));
+		// Once a label was seen, its going away shows too.
+		string labels = GUILayout.Labels.Count > 0 ? string.Join(" | ", GUILayout.Labels) : m_Seen.TryGetValue("label", out string seen) && seen != null ? "none" : null;
+		Show("label", labels, "Label: " + labels);
 	}
 
 	public string Status()
@@ -122,6 +126,16 @@ public class Watcher
 			"status: mode {0} {1}, time {2:0.00}, position ({3:0.0}, {4:0.0}), height {5:0.00}, on ground {6}, territory {7}, score {8}, multiplier x{9:0.#}, time left {10}",
 			mode.GetModeName(), mode.eGameModeState, mode.TotalGameTime, position.x, position.y, pawn.Height, pawn.bOnGround,
 			pawn.NbLevels, ScoreManager.Singleton.LastScore(), ScoreManager.Singleton.ScoreMultiplier,
-			timeRun ? timeRun.GameTimeLeft.ToString("0.0", CultureInfo.InvariantCulture) : "none");
+			timeRun ? timeRun.GameTimeLeft.ToString("0.0", CultureInfo.InvariantCulture) : "none")
+			+ OtherPlayer() + "\ngoals: " + Regex.Replace(Regex.Replace(GameAchievementManager.Instance().GetCurrentAchievementsStrFull(), "<(size|line-height)=[^>]*>", ""), "\\s*\n\\s*", " | ");
+	}
+
+	/// <summary>
+	/// The other player's shuttle of matchmaking: the one whose state comes from the network.
+	/// </summary>
+	static string OtherPlayer()
+	{
+		NetworkView other = UnityEngine.Object.FindObjectsOfType<NetworkView>().FirstOrDefault(view => !view.isMine && view.GetComponent<ShuttlePawn>() != null);
+		return other == null ? "" : string.Format(CultureInfo.InvariantCulture, ", other player at ({0:0.0}, {1:0.0})", other.transform.position.x, other.transform.position.y);
 	}
 }

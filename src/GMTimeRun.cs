@@ -10,10 +10,17 @@ public class GMTimeRun : GameMode
 
 	float m_GameTimeLeft;
 
+	/// <summary>
+	/// A finished run gets no time back, even from a territory change that ends after it.
+	/// </summary>
 	public float GameTimeLeft
 	{
 		get { return m_GameTimeLeft; }
-		set { m_GameTimeLeft = value; }
+		set
+		{
+			if (eGameModeState != EGameModeState.Over)
+				m_GameTimeLeft = value;
+		}
 	}
 
 	public override string GetModeName()
@@ -58,7 +65,6 @@ public class GMTimeRun : GameMode
 
 	void GameOver()
 	{
-		eGameModeState = EGameModeState.Over;
 		Game.Instance().bListenToPlayerInput = false;
 		GameMusic.Instance().PauseGame();
 		// The shuttle stops where it is, so the finished run takes no more territory.
@@ -76,8 +82,11 @@ public class GMTimeRun : GameMode
 		}
 		if (achievementManager.LevelUp())
 		{
+			achievementManager.Unlock(EGameAchievement.LevelUp);
 			achievementManager.ShowAchievement(EGameAchievement.LevelUp);
 		}
 		achievementManager.SaveLevel();
+		// From here on no goal unlocks: the run is over.
+		eGameModeState = EGameModeState.Over;
 	}
 }

@@ -302,8 +302,8 @@ public class GameAchievementManager : MonoBehaviour
 	
 	public void Unlock(EGameAchievement eAchievement)
 	{
-		// Only in Timerun
-		if(!(GameModeManager.Singleton.CurrentGameMode is GMTimeRun)) return;
+		// Only in Timerun, until it is over
+		if(!(GameModeManager.Singleton.CurrentGameMode is GMTimeRun) || GameModeManager.Singleton.CurrentGameMode.eGameModeState == EGameModeState.Over) return;
 		
 		m_AchievementList[eAchievement].Unlock(false, true);
 	}

@@ -18,12 +18,14 @@ namespace UnityEngine
 		[SerializeField] AudioClip m_Clip;
 		[SerializeField] float m_Volume = 1;
 		[SerializeField] bool m_Loop;
+		[SerializeField] bool m_PlayOnAwake;
 		bool m_Playing;
 		float m_Start, m_Offset;
 
 		public AudioClip clip { get => m_Clip; set => m_Clip = value; }
 		public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
 		public bool loop { get => m_Loop; set => m_Loop = value; }
+		public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
 		static float Now => Time.s_Time;
 		float Length => m_Clip == null ? 0 : m_Clip.length;
 		public bool isPlaying
@@ -54,6 +56,8 @@ namespace UnityEngine
 			m_Offset = 0;
 		}
 		public void Stop() { m_Playing = false; m_Offset = 0; }
+		// A source set to play on awake starts each time its object becomes active.
+		internal override void OnEngineEnable() { if (m_PlayOnAwake) Play(); }
 		internal override void OnEngineDisable() => Stop();
 	}
 

@@ -100,8 +100,28 @@ public class AchievementTests
 		Assert.Equal(EGameAchievementState.UNLOCKED, State(2));
 
 		Assert.Equal(new[] { "Collect 20 stars" }, EndRunAndCollectPopups(3.0f));
+		// A territory change that ends after the run is over unlocks nothing and gives no time back.
+		ShuttlePlayerController.Instance().OnLevelChange(ELevel.ProceduralSimple);
+		Assert.Equal(2, ShuttlePlayerController.Instance().Pawn.NbLevels);
+		Assert.Equal(EGameAchievementState.REVEALED, State(0));
+		Assert.Equal(0.0f, ((GMTimeRun)GameModeManager.Singleton.CurrentGameMode).GameTimeLeft);
 		Assert.True(Manager.LevelUp(2));
 		Assert.Equal(EGameAchievementState.REVEALED, State(0));
+		Assert.Empty(TestGame.Errors());
+	}
+
+	[Fact]
+	public void AScoreGoalUnlocksWhenTheRunsTotalReachesItsPoints()
+	{
+		TestGame.Boot();
+		Assert.True(Manager.LevelUp(3));
+		StartTimeRun();
+		Assert.Equal(14.0f, ScoreManager.Singleton.ScoreMultiplier);
+		ScoreManager.Singleton.AddScoreAndMultiply(107.0f);
+		Assert.Equal(EGameAchievementState.REVEALED, State(0));
+		ScoreManager.Singleton.AddScoreAndMultiply(1.0f);
+		Assert.Equal(EGameAchievementState.UNLOCKED, State(0));
+		Assert.Equal("<s> Score 1500 points </s>", TopRight.text);
 		Assert.Empty(TestGame.Errors());
 	}
 
@@ -147,6 +167,7 @@ public class AchievementTests
 		Unlock(EGameAchievement.Sweep7);
 
 		Assert.Equal(new[] { "Reach territory 2", "Do 7 <sprite name=\"Up\">", "Collect 20 stars", "Level up!" }, EndRunAndCollectPopups(10.0f));
+		Assert.Contains("[Social] ReportProgress ACHIEVEMENT_ID_LEVEL_UP 100", TestGame.Log);
 		Assert.Equal(2, Manager.GetLevel());
 		Assert.Equal(12, Manager.GetScoreMultiplier());
 		Assert.Equal(3, PlayerPrefs.GetInt("ActiveAchievement1"));

@@ -117,6 +117,7 @@ public class MenuTests
 		TestGame.Boot(6);
 		Engine.Run(0.1f);
 		GameObject forest = GameObject.Find("Forest");
+		Assert.True(forest.GetComponent<AudioSource>().isPlaying);
 		Click("MusicBtn");
 		Assert.Empty(Playing());
 		Assert.Equal("MusicOff", GameObject.Find("MusicBtn").GetComponent<Image>().sprite.name);
@@ -127,7 +128,7 @@ public class MenuTests
 		Assert.Equal("MusicOn", GameObject.Find("MusicBtn").GetComponent<Image>().sprite.name);
 		Click("MusicBtn");
 		Click("AmbientBtn");
-		Assert.False(forest.activeSelf);
+		Assert.False(forest.activeSelf || forest.GetComponent<AudioSource>().isPlaying);
 		Assert.Equal("AmbientOff", GameObject.Find("AmbientBtn").GetComponent<Image>().sprite.name);
 		Click("AudioEffectBtn");
 		Assert.Equal("AudioEffectOff", GameObject.Find("AudioEffectBtn").GetComponent<Image>().sprite.name);
@@ -137,6 +138,7 @@ public class MenuTests
 		Engine.Run(1.0f);
 		Assert.False(Music.bPlayMusic || Music.bPlayAmbient || Music.bPlayAudioEffect);
 		Assert.Empty(Playing());
+		Assert.Null(GameObject.Find("Forest"));
 		foreach (string button in new[] { "MusicBtn", "AmbientBtn", "AudioEffectBtn" })
 			Assert.EndsWith("Off", GameObject.Find(button).GetComponent<Image>().sprite.name);
 		Assert.Empty(TestGame.Errors());
@@ -290,7 +292,8 @@ public class MenuTests
 	public void AfterGameOverButtonsSendGameOverEventsAndBringTheMusicBack()
 	{
 		TestGame.Boot(12);
-		GameModeManager.Singleton.GoToTimeRun();
+		Click("TimeRunBtn");
+		Assert.Equal("TimeRun", SceneManager.GetActiveScene().name);
 		StartRun();
 		GMTimeRun timeRun = (GMTimeRun)GameModeManager.Singleton.CurrentGameMode;
 		timeRun.GameTimeLeft = 0.05f;

@@ -32,12 +32,25 @@ public class NetworkTests
 
 		TestGame.Boot(2, true);
 		NetworkHost.AddHost("Full", 2);
-		NetworkHost.AddHost("Alice", 1);
+		NetworkHost.AddHost("Alice", 1, null, MasterGame.Instance().m_NetworkManagerPrefab);
 		Assert.True(TestGame.RunUntil(() => Network.isClient, 11.0f));
 		Engine.Frame();
 		Assert.Contains("Connected as client", GUILayout.Labels);
 		Assert.Contains("Try to connect to Alice", TestGame.Log);
 		Assert.DoesNotContain("Try to connect to Full", TestGame.Log);
+
+		// The host's NetworkManager reaches us: the other shuttle follows our states.
+		Assert.True(TestGame.RunUntil(() => OtherView() != null, 0.5f));
+		Transform shuttle = OtherView().transform, body = ShuttlePlayerController.Instance().transform;
+		float startX = shuttle.position.x;
+		Engine.Run(1.0f);
+		Assert.True(shuttle.position.x > startX + 5.0f && Vector2.Distance(body.position, shuttle.position) < 2.0f);
+
+		NetworkHost.ServerLost();
+		Engine.Frame();
+		Assert.Contains("Lost connection to the server", TestGame.Log);
+		Assert.True(OtherView() == null && Object.FindObjectOfType<NetworkManager>() == null);
+		Assert.Equal(2, TestGame.Log.FindAll(line => line == "Request host list").Count);
 		Assert.Empty(TestGame.Errors());
 	}
 
