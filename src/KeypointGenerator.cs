@@ -11,11 +11,10 @@ public abstract class KeypointGenerator : MonoBehaviour
 	/// starts from.
 	/// </summary>
 	public Vector2 m_KeypointUnitDist = new Vector2(10.0f, 5.0f);
-	public float m_KeypointDistMultiplier = 1.0f;
 
 	public Vector2 KeypointUnitDistMultiplied
 	{
-		get { return m_KeypointUnitDist * m_KeypointDistMultiplier; }
+		get { return m_KeypointUnitDist; }
 	}
 
 	public abstract void GenerateKeypoint(List<SlopeKeypoint> keypoints);

@@ -6,8 +6,6 @@ using UnityEngine;
 /// </summary>
 public class Spawner_Tree : ISpawnerFactory
 {
-	public float m_OffsetY = 0.0f;
-
 	List<PoolObject> m_Spawned = new List<PoolObject>();
 
 	public override bool Spawn(SpawnerFactoryArgument spawnArg)
@@ -15,7 +13,7 @@ public class Spawner_Tree : ISpawnerFactory
 		PoolObject poolObject = GetPoolObject();
 		Transform objectTransform = poolObject.transform;
 		objectTransform.parent = spawnArg.slope.transform;
-		objectTransform.localPosition = new Vector3(spawnArg.position.x, spawnArg.position.y + m_OffsetY, m_OffsetZ);
+		objectTransform.localPosition = new Vector3(spawnArg.position.x, spawnArg.position.y, m_OffsetZ);
 		objectTransform.localRotation = Quaternion.identity;
 
 		m_Spawned.RemoveAll(spawned => !spawned.enabled);

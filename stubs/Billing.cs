@@ -2,16 +2,15 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
 
 namespace Billing
 {
 	public static class Store
 	{
-		/// Seconds of game time before the store answers a purchase.
-		public const float AnswerDelay = 0.5f;
 		static readonly HashSet<string> s_PaidForTest = new HashSet<string>();
 
-		public static bool IsPaid(string productId)
+		static bool IsPaid(string productId)
 		{
 			return productId != null && s_PaidForTest.Contains(productId);
 		}
@@ -20,12 +19,11 @@ namespace Billing
 		public static void Purchase(string productId, Action<bool> answer)
 		{
 			Debug.Log("[Billing] Purchase " + productId);
-			Engine.Defer(() => {
+			SocialService.Answer(answer, () => {
 				bool l_bPaid = IsPaid(productId);
 				Debug.Log("[Billing] " + productId + (l_bPaid ? " paid" : " unpaid"));
-				if(answer != null)
-					answer(l_bPaid);
-			}, AnswerDelay);
+				return l_bPaid;
+			});
 		}
 
 		/// Test only: the product counts as paid from now on.

@@ -40,25 +40,8 @@ namespace I2.Loc
 		}
 	}
 
-	/// Localizes its object: at Start (or OnLocalize) MainTranslation holds the term's translation while
-	/// the object's OnModifyLocalization receivers run, then it goes into the object's TextMeshProUGUI.
 	public class Localize : MonoBehaviour
 	{
 		public static string MainTranslation = string.Empty;
-		public string Term = string.Empty;
-
-		void Start()
-		{
-			OnLocalize();
-		}
-
-		public void OnLocalize()
-		{
-			MainTranslation = LocalizationManager.GetTermTranslation(Term);
-			SendMessage("OnModifyLocalization", SendMessageOptions.DontRequireReceiver);
-			TMPro.TextMeshProUGUI l_Text = GetComponent<TMPro.TextMeshProUGUI>();
-			if(l_Text != null && !string.IsNullOrEmpty(MainTranslation))
-				l_Text.text = MainTranslation;
-		}
 	}
 }

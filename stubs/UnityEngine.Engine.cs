@@ -84,13 +84,12 @@ namespace UnityEngine
 				}
 				RunStarts();
 				RunPhase("Update");
-				RunCoroutines(false);
+				RunCoroutines();
 				RunPhase("LateUpdate");
 				GUILayout.Labels.Clear();
 				RunPhase("OnGUI");
 				foreach (var t in s_Timed.ToArray())
 					if (Time.s_Time >= t.time - 1e-5f) { s_Timed.Remove(t); Guard(t.action); }
-				RunCoroutines(true);
 				RunDestroys();
 				SceneManagement.SceneManager.DoPendingLoad();
 				Guard(OnEndOfFrame);
@@ -320,15 +319,14 @@ namespace UnityEngine
 			foreach (Coroutine p in s_Coroutines.ToArray())
 				if (p.m_Wait == c && !p.m_Done) Step(p);
 		}
-		static void RunCoroutines(bool endOfFrame)
+		static void RunCoroutines()
 		{
 			foreach (Coroutine c in s_Coroutines.ToArray())
 			{
 				if (c.m_Done) continue;
 				if (c.m_Owner.m_Destroyed || !c.m_Owner.m_GameObject.activeInHierarchy) { c.m_Done = true; continue; }
 				bool ready;
-				if (endOfFrame) ready = c.m_Wait is WaitForEndOfFrame && c.m_Frame <= FrameCount;
-				else if (c.m_Wait is WaitForEndOfFrame || c.m_Wait is Coroutine) ready = false;
+				if (c.m_Wait is Coroutine) ready = false;
 				else if (c.m_Wait is WaitForSeconds) ready = c.m_Frame < FrameCount && Time.s_Time >= c.m_ResumeTime - 1e-5f;
 				else ready = c.m_Frame < FrameCount;
 				if (ready) Step(c);
@@ -352,7 +350,6 @@ namespace UnityEngine
 		internal readonly float m_Seconds;
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	public static class Time
 	{
@@ -363,13 +360,12 @@ namespace UnityEngine
 		public static float time => s_InFixed ? s_FixedTime : s_Time;
 		public static float deltaTime => s_InFixed ? fixedDeltaTime : s_Delta;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float timeScale { get; set; } = 1;
 		public static float timeSinceLevelLoad => Math.Max(0, time - s_LevelLoad);
 		public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
 
 		internal static void BeginFrame(float dt)
 		{
-			s_Delta = dt * timeScale;
+			s_Delta = dt;
 			s_Time += s_Delta;
 		}
 		internal static void LevelLoaded() => s_LevelLoad = s_Time;
@@ -377,7 +373,6 @@ namespace UnityEngine
 		{
 			s_Time = s_Delta = s_LevelLoad = s_FixedTime = 0;
 			s_InFixed = false;
-			timeScale = 1;
 			fixedDeltaTime = 0.02f;
 		}
 	}

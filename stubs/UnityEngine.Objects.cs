@@ -267,8 +267,8 @@ namespace UnityEngine
 		Transform m_Parent;
 		internal readonly List<Transform> m_Children = new List<Transform>();
 
-		public Transform parent { get => m_Parent; set => SetParent(value, true); }
-		public void SetParent(Transform p, bool worldPositionStays = true)
+		public Transform parent { get => m_Parent; set => SetParent(value); }
+		public void SetParent(Transform p)
 		{
 			if (p == m_Parent) return;
 			for (Transform t = p; t != null; t = t.m_Parent) if (t == this) return;
@@ -278,13 +278,10 @@ namespace UnityEngine
 			m_Parent = p;
 			p?.m_Children.Add(this);
 			if (p != null && p.gameObject.m_IsAsset) MarkAsset(this);
-			if (worldPositionStays)
-			{
-				position = pos;
-				rotation = rot;
-				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				m_LocalScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
-			}
+			position = pos;
+			rotation = rot;
+			Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+			m_LocalScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 			Engine.RefreshActive(gameObject);
 		}
 		static void MarkAsset(Transform t)

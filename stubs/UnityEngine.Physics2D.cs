@@ -89,21 +89,6 @@ namespace UnityEngine
 			}
 			return best;
 		}
-		static bool SegmentsCross(Vector2 a, Vector2 b, Vector2 c, Vector2 d)
-		{
-			float Cross(Vector2 o, Vector2 p, Vector2 q) => (p.x - o.x) * (q.y - o.y) - (p.y - o.y) * (q.x - o.x);
-			float d1 = Cross(c, d, a), d2 = Cross(c, d, b), d3 = Cross(a, b, c), d4 = Cross(a, b, d);
-			return ((d1 > 0) != (d2 > 0)) && ((d3 > 0) != (d4 > 0));
-		}
-		internal static bool PolygonsOverlap(Vector2[] a, Vector2[] b)
-		{
-			if (a.Length == 0 || b.Length == 0) return false;
-			if (Inside(a[0], b) || Inside(b[0], a)) return true;
-			for (int i = 0, j = a.Length - 1; i < a.Length; j = i++)
-				for (int k = 0, l = b.Length - 1; k < b.Length; l = k++)
-					if (SegmentsCross(a[j], a[i], b[l], b[k])) return true;
-			return false;
-		}
 	}
 
 	public class Rigidbody2D : Component
@@ -199,8 +184,7 @@ namespace UnityEngine
 				if (other is CircleCollider2D b) return (a.WorldCenter - b.WorldCenter).magnitude < a.WorldRadius + b.WorldRadius;
 				return a.OverlapsPolygon(other.WorldPoints());
 			}
-			if (other is CircleCollider2D) return other.Overlaps(this);
-			return Physics2D.PolygonsOverlap(WorldPoints(), other.WorldPoints());
+			return other is CircleCollider2D && other.Overlaps(this);
 		}
 		internal Vector2[] ToWorld(Vector2[] local)
 		{

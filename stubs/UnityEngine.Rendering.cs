@@ -35,16 +35,7 @@ namespace UnityEngine
 				return m_Playing;
 			}
 		}
-		public float time
-		{
-			get
-			{
-				if (!isPlaying) return m_Offset;
-				float t = Math.Max(0, Now - m_Start);
-				return m_Loop && Length > 0 ? t % Length : t;
-			}
-			set { m_Offset = value; if (m_Playing) m_Start = Now - value; }
-		}
+		public float time { set { m_Offset = value; if (m_Playing) m_Start = Now - value; } }
 		public void Play() => PlayDelayed(0);
 		public void PlayDelayed(float delay)
 		{
@@ -115,7 +106,6 @@ namespace UnityEngine
 				}
 				return m_SharedMaterial;
 			}
-			set { m_SharedMaterial = value; m_Instance = value; }
 		}
 		public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value; }
 		public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
@@ -135,23 +125,16 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		[SerializeField] Mesh m_SharedMesh;
-		Mesh m_Instance;
 		public Mesh sharedMesh { get => m_SharedMesh; set => m_SharedMesh = value; }
-		// Own copy of the shared mesh (made on first access), or a new mesh when there is none.
+		// The shared mesh, or a new mesh when there is none.
 		public Mesh mesh
 		{
 			get
 			{
-				if (m_SharedMesh == null) m_SharedMesh = m_Instance = new Mesh();
-				else if (m_SharedMesh != m_Instance)
-				{
-					m_Instance = (Mesh)m_SharedMesh.CloneAsset();
-					m_Instance.name = m_SharedMesh.name + " Instance";
-					m_SharedMesh = m_Instance;
-				}
+				if (m_SharedMesh == null) m_SharedMesh = new Mesh();
 				return m_SharedMesh;
 			}
-			set { m_SharedMesh = value; m_Instance = value; }
+			set => m_SharedMesh = value;
 		}
 	}
 
