@@ -67,7 +67,7 @@ public class Watcher
 			Show("background", background.IsChanging() ? "changing" : "still",
 				background.IsChanging()
 				? "Background change: scheme " + Slope.InstanceMainSlope().slopeParams.m_ProceduralGenerationType + ", primary " + Colour(Slope.InstanceMainSlope().slopeParams.m_PrimaryColor)
-				: string.Format("Background: {4}, sky {0}, dark slope {1}, light slope {2}, shade {3}", Colour(param.m_Sky), Colour(param.m_SlopeDark.m_SharedMaterial.color), Colour(param.m_SlopeLight.m_SharedMaterial.color), Colour(param.m_SlopeMainShadeAbove), Slope.InstanceMainSlope().slopeParams.m_ProceduralGenerationType));
+				: string.Format("Background: {4}, sky {0}, dark slope {1}, light slope {2}, shade {3}, dust {5}", Colour(param.m_Sky), Colour(param.m_SlopeDark.m_SharedMaterial.color), Colour(param.m_SlopeLight.m_SharedMaterial.color), Colour(param.m_SlopeMainShadeAbove), Slope.InstanceMainSlope().slopeParams.m_ProceduralGenerationType, Colour(param.m_DustSettings.m_DustList[0].GetComponent<ParticleSystem>().startColor)));
 		}
 
 		int trees = 0, birds = 0;

@@ -12,15 +12,6 @@ public class AchievementTests
 
 	static EGameAchievementState State(int index) => Manager.ActiveAchievements[index].State;
 
-	static void StartTimeRun()
-	{
-		GameModeManager.Singleton.GoToTimeRun();
-		Engine.Run(0.5f);
-		Input.SetMouseButton(0, true);
-		Assert.True(TestGame.RunUntil(() => GameModeManager.Singleton.CurrentGameMode.eGameModeState == EGameModeState.Running, 5.0f));
-		Input.SetMouseButton(0, false);
-	}
-
 	static void Unlock(EGameAchievement achievement, int times = 1)
 	{
 		for (int i = 0; i < times; ++i)
@@ -51,11 +42,12 @@ public class AchievementTests
 	public void TimeRunUnlocksTerritory2WithPromptPopsItUpAtTheEndAndTheNextStartKeepsIt()
 	{
 		TestGame.Boot(3);
-		StartTimeRun();
+		GameModeManager.Singleton.GoToTimeRun();
+		TestGame.StartRun();
 		string prompt = null;
 		for (int i = 0; i < 120 && State(0) != EGameAchievementState.UNLOCKED; ++i)
 		{
-			TestGame.Play(0.5f);
+			TestGame.PlayUntil(() => false, 0.5f);
 			if (TopRight.enabled)
 				prompt = TopRight.text;
 		}
@@ -87,7 +79,8 @@ public class AchievementTests
 		Unlock(EGameAchievement.ReachT3);
 		Unlock(EGameAchievement.Collect20Stars, 19);
 		Assert.Equal(1, Manager.ActiveAchievements[2].NbSteps);
-		StartTimeRun();
+		GameModeManager.Singleton.GoToTimeRun();
+		TestGame.StartRun();
 		Assert.Equal(20, Manager.ActiveAchievements[2].NbSteps);
 
 		Unlock(EGameAchievement.Collect20Stars, 19);
@@ -115,7 +108,8 @@ public class AchievementTests
 	{
 		TestGame.Boot();
 		Assert.True(Manager.LevelUp(3));
-		StartTimeRun();
+		GameModeManager.Singleton.GoToTimeRun();
+		TestGame.StartRun();
 		Assert.Equal(14.0f, ScoreManager.Singleton.ScoreMultiplier);
 		ScoreManager.Singleton.AddScoreAndMultiply(107.0f);
 		Assert.Equal(EGameAchievementState.REVEALED, State(0));
@@ -129,7 +123,8 @@ public class AchievementTests
 	public void PauseAndQuitSaveTheLevelThatTheNextStartOfTheSameVersionLoads()
 	{
 		TestGame.Boot();
-		StartTimeRun();
+		GameModeManager.Singleton.GoToTimeRun();
+		TestGame.StartRun();
 		Unlock(EGameAchievement.Sweep7);
 		Engine.SendToAll("OnApplicationPause");
 
@@ -137,7 +132,8 @@ public class AchievementTests
 		Assert.Equal(new[] { EGameAchievement.ReachT2, EGameAchievement.Sweep7, EGameAchievement.Collect20Stars }, Manager.ActiveAchievements.ConvertAll(a => a.Name));
 		Assert.Equal(new[] { EGameAchievementState.REVEALED, EGameAchievementState.UNLOCKED, EGameAchievementState.REVEALED }, Manager.ActiveAchievements.ConvertAll(a => a.State));
 
-		StartTimeRun();
+		GameModeManager.Singleton.GoToTimeRun();
+		TestGame.StartRun();
 		Unlock(EGameAchievement.ReachT2);
 		Unlock(EGameAchievement.Collect20Stars, 20);
 		Engine.SendToAll("OnApplicationQuit");
@@ -160,7 +156,8 @@ public class AchievementTests
 	public void GameOverShowsTheRunsGoalsThenLevelsUpUntilLevelTen()
 	{
 		TestGame.Boot();
-		StartTimeRun();
+		GameModeManager.Singleton.GoToTimeRun();
+		TestGame.StartRun();
 		Unlock(EGameAchievement.ReachT2);
 		Unlock(EGameAchievement.Collect20Stars, 20);
 		Assert.False(Manager.LevelUp());
@@ -174,7 +171,8 @@ public class AchievementTests
 		Assert.False(GUIAchievementUnlocked.Instance().m_Text.enabled);
 
 		Assert.True(Manager.LevelUp(10));
-		StartTimeRun();
+		GameModeManager.Singleton.GoToTimeRun();
+		TestGame.StartRun();
 		Unlock(EGameAchievement.ReachT10);
 		Unlock(EGameAchievement.FlyThroughT4InFever);
 		Unlock(EGameAchievement.Do20CloudTouchesNotInFever, 20);
@@ -189,7 +187,8 @@ public class AchievementTests
 	public void AchievementTextsCarryLocalizedDescriptionsStarsLevelAndMultiplier()
 	{
 		TestGame.Boot();
-		StartTimeRun();
+		GameModeManager.Singleton.GoToTimeRun();
+		TestGame.StartRun();
 		Unlock(EGameAchievement.Sweep7);
 
 		Assert.Equal(" Reach territory 2\n<s> Do 7 <sprite name=\"Up\"> </s>\n Collect 20 stars", Manager.GetCurrentAchievementsStr());

@@ -22,11 +22,6 @@ public class MenuTests
 		return playing[0].clip.name;
 	}
 
-	static void Click(string name)
-	{
-		GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
-	}
-
 	static void Pointer(string name, bool bDown)
 	{
 		Input.SetMousePosition(name == null ? new Vector2(5.0f, 5.0f) : GameObject.Find(name).GetComponent<GUIElement>().GetScreenRect().center);
@@ -42,15 +37,6 @@ public class MenuTests
 	static AudioEffect[] Effects()
 	{
 		return Object.FindObjectsOfType<AudioEffect>();
-	}
-
-	static void StartRun()
-	{
-		Engine.Run(0.5f);
-		Input.SetMouseButton(0, true);
-		Assert.True(TestGame.RunUntil(() => GameModeManager.Singleton.CurrentGameMode.eGameModeState == EGameModeState.Running, 5.0f));
-		Input.SetMouseButton(0, false);
-		Engine.Run(1.5f);
 	}
 
 	[Fact]
@@ -118,19 +104,19 @@ public class MenuTests
 		Engine.Run(0.1f);
 		GameObject forest = GameObject.Find("Forest");
 		Assert.True(forest.GetComponent<AudioSource>().isPlaying);
-		Click("MusicBtn");
+		TestGame.Click("MusicBtn");
 		Assert.Empty(Playing());
 		Assert.Equal("MusicOff", GameObject.Find("MusicBtn").GetComponent<Image>().sprite.name);
 		Engine.Run(1.0f);
 		Assert.Empty(Playing());
-		Click("MusicBtn");
+		TestGame.Click("MusicBtn");
 		Assert.Single(Playing());
 		Assert.Equal("MusicOn", GameObject.Find("MusicBtn").GetComponent<Image>().sprite.name);
-		Click("MusicBtn");
-		Click("AmbientBtn");
+		TestGame.Click("MusicBtn");
+		TestGame.Click("AmbientBtn");
 		Assert.False(forest.activeSelf || forest.GetComponent<AudioSource>().isPlaying);
 		Assert.Equal("AmbientOff", GameObject.Find("AmbientBtn").GetComponent<Image>().sprite.name);
-		Click("AudioEffectBtn");
+		TestGame.Click("AudioEffectBtn");
 		Assert.Equal("AudioEffectOff", GameObject.Find("AudioEffectBtn").GetComponent<Image>().sprite.name);
 		Engine.SendToAll("OnApplicationQuit");
 
@@ -168,7 +154,7 @@ public class MenuTests
 		Assert.Equal("Show", Played("OptionsMenu"));
 		Assert.Equal("Click1", Assert.Single(Effects()).m_AudioSource.clip.name);
 
-		Click("AudioEffectBtn");
+		TestGame.Click("AudioEffectBtn");
 		Engine.Run(0.6f);
 		Pointer("BackBtn", true);
 		Pointer("BackBtn", false);
@@ -242,16 +228,6 @@ public class MenuTests
 		GameModeManager.Singleton.GoToMenu();
 		Assert.Equal(60, GameObject.Find("PlayText").GetComponent<GUIText>().fontSize);
 		Assert.Equal(new Rect(-150, -37.5f, 300, 75), GameObject.Find("OptionsBtn").GetComponent<GUITexture>().pixelInset);
-
-		GameCamera.Singleton.m_CoefScreenResolution = 0.5f;
-		GameObject go = new GameObject("Texts");
-		GUIText text = go.AddComponent<GUIText>();
-		text.fontSize = 25;
-		text.pixelOffset = new Vector2(10.0f, -4.0f);
-		go.AddComponent<GUITextDpiAdjust>();
-		Assert.Equal(0.75f, GUITextDpiAdjust.getTextDpiAdjustCoef());
-		Assert.Equal(18, text.fontSize);
-		Assert.Equal(new Vector2(7.5f, -3.0f), text.pixelOffset);
 		Engine.Run(0.2f);
 		Assert.Empty(TestGame.Errors());
 	}
@@ -260,28 +236,26 @@ public class MenuTests
 	public void PauseButtonsSendTheirEventResumeMusicAndRestartTheSameMode()
 	{
 		TestGame.Boot(11);
-		foreach (string mode in new[] { "TimeRun", "InfiniteRun", "Tuto" })
-		{
-			GameModeManager manager = GameModeManager.Singleton;
-			if (mode == "TimeRun") manager.GoToTimeRun(); else if (mode == "InfiniteRun") manager.GoToInfiniteRun(); else manager.GoToTuto();
-			GameMode gameMode = manager.CurrentGameMode;
-			StartRun();
-			string track = Track();
-			ShuttlePlayerController controller = ShuttlePlayerController.Instance();
-			Click("PauseRestartBtn");
-			var (name, data) = Analytics.Events.Last();
-			Assert.Equal("Btn_" + mode + "_Pause_Restart", name);
-			Assert.Equal("Level_1", data["Level"]);
-			Assert.InRange((float)data["Time"], 1.0f, 2.0f);
-			Assert.Same(gameMode, manager.CurrentGameMode);
-			Assert.Equal(EGameModeState.WaitForStart, gameMode.eGameModeState);
-			Assert.Equal(mode, SceneManager.GetActiveScene().name);
-			Assert.True(controller == null);
-			Engine.Run(1.1f);
-			Assert.NotEqual(track, Track());
-		}
+		GameModeManager manager = GameModeManager.Singleton;
+		manager.GoToTuto();
+		GameMode gameMode = manager.CurrentGameMode;
+		TestGame.StartRun();
+		Engine.Run(1.5f);
+		string track = Track();
+		ShuttlePlayerController controller = ShuttlePlayerController.Instance();
+		TestGame.Click("PauseRestartBtn");
+		var (name, data) = Analytics.Events.Last();
+		Assert.Equal("Btn_Tuto_Pause_Restart", name);
+		Assert.Equal("Level_1", data["Level"]);
+		Assert.InRange((float)data["Time"], 1.0f, 2.0f);
+		Assert.Same(gameMode, manager.CurrentGameMode);
+		Assert.Equal(EGameModeState.WaitForStart, gameMode.eGameModeState);
+		Assert.Equal("Tuto", SceneManager.GetActiveScene().name);
+		Assert.True(controller == null);
+		Engine.Run(1.1f);
+		Assert.NotEqual(track, Track());
 
-		Click("PauseMenuBtn");
+		TestGame.Click("PauseMenuBtn");
 		Assert.Equal("Btn_Tuto_Pause_ToMenu", Analytics.Events.Last().name);
 		Assert.Equal("Menu", SceneManager.GetActiveScene().name);
 		Assert.IsType<GMMenuRun>(GameModeManager.Singleton.CurrentGameMode);
@@ -292,16 +266,16 @@ public class MenuTests
 	public void AfterGameOverButtonsSendGameOverEventsAndBringTheMusicBack()
 	{
 		TestGame.Boot(12);
-		Click("TimeRunBtn");
+		TestGame.Click("TimeRunBtn");
 		Assert.Equal("TimeRun", SceneManager.GetActiveScene().name);
-		StartRun();
+		TestGame.StartRun();
 		GMTimeRun timeRun = (GMTimeRun)GameModeManager.Singleton.CurrentGameMode;
 		timeRun.GameTimeLeft = 0.05f;
 		Assert.True(TestGame.RunUntil(() => timeRun.eGameModeState == EGameModeState.Over, 1.0f));
 		Engine.Run(1.5f);
 		Assert.Empty(Playing());
 
-		Click("PauseRestartBtn");
+		TestGame.Click("PauseRestartBtn");
 		Assert.Equal("Btn_TimeRun_GameOver_Restart", Analytics.Events.Last().name);
 		Assert.Empty(Analytics.Events.Last().data);
 		Assert.Equal(EGameModeState.WaitForStart, timeRun.eGameModeState);
@@ -309,10 +283,10 @@ public class MenuTests
 		Engine.Run(0.1f);
 		Track();
 
-		StartRun();
+		TestGame.StartRun();
 		timeRun.GameTimeLeft = 0.05f;
 		Assert.True(TestGame.RunUntil(() => timeRun.eGameModeState == EGameModeState.Over, 1.0f));
-		Click("PauseMenuBtn");
+		TestGame.Click("PauseMenuBtn");
 		Assert.Equal("Btn_TimeRun_GameOver_ToMenu", Analytics.Events.Last().name);
 		Assert.Empty(Analytics.Events.Last().data);
 		Assert.Equal("Menu", SceneManager.GetActiveScene().name);

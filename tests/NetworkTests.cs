@@ -98,7 +98,6 @@ public class NetworkTests
 	[Fact]
 	public void TheOtherShuttleLerpsBetweenTheSamplesAroundATenthOfASecondAgoInARingOf20()
 	{
-		TestGame.Boot();
 		Engine.Reset();
 		NetworkHost.Reset();
 		Network.InitializeServer(2, 25002, false);

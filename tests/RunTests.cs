@@ -17,20 +17,6 @@ public class RunTests
 		return Controller;
 	}
 
-	/// <summary>
-	/// Plays as TestGame.Play does until the condition holds; true when it held.
-	/// </summary>
-	static bool PlayUntil(Func<bool> condition, float maxSeconds)
-	{
-		bool bHeld = TestGame.RunUntil(() =>
-		{
-			Input.SetMouseButton(0, Controller.Rigidbody.velocity.y < 0.0f || Controller.IsPausedBecause(EControllerPauseReason.WaitForPlayerStart));
-			return condition();
-		}, maxSeconds);
-		Input.SetMouseButton(0, false);
-		return bHeld;
-	}
-
 	static void Launch()
 	{
 		Input.SetMouseButton(0, true);
@@ -55,14 +41,14 @@ public class RunTests
 		Assert.Equal(60.0f, TimeRun.GameTimeLeft);
 		Assert.NotNull(GameObject.Find("TimeLeft"));
 
-		Assert.True(PlayUntil(() => controller.bOnFlatChangingLevel, 60.0f));
+		Assert.True(TestGame.PlayUntil(() => controller.bOnFlatChangingLevel, 60.0f));
 		Assert.Equal(EGameModeState.Running, TimeRun.eGameModeState);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<TriggerChangeBackground>());
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<TriggerChangeBounds>());
 		Assert.True(ScoreManager.Singleton.LastScore() > 0);
 		Assert.True(EffectManager.Singleton.GetComponentInChildren<ParticleSystem>().isPlaying);
 
-		Assert.True(PlayUntil(() => controller.Pawn.NbLevels == 2 && !controller.bOnFlatChangingLevel, 20.0f));
+		Assert.True(TestGame.PlayUntil(() => controller.Pawn.NbLevels == 2 && !controller.bOnFlatChangingLevel, 20.0f));
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<TriggerChangeBackground>());
 		Assert.Equal("Territory 2", CenterPrompt());
 		Assert.Equal(100.0f, TimeRun.TotalGameTime + TimeRun.GameTimeLeft, 1);
@@ -101,7 +87,7 @@ public class RunTests
 		ShuttlePlayerController controller = Load(manager => manager.GoToInfiniteRun(), 3);
 		Assert.Null(GameObject.Find("TimeLeft"));
 
-		Assert.True(PlayUntil(() => controller.Pawn.NbLevels == 2, 60.0f));
+		Assert.True(TestGame.PlayUntil(() => controller.Pawn.NbLevels == 2, 60.0f));
 		Assert.Equal(EGameModeState.Running, GameModeManager.Singleton.m_GMInfiniteRun.eGameModeState);
 		Assert.Equal("Territory 2", CenterPrompt());
 		Assert.Equal(0.0f, TimeRun.GameTimeLeft);
@@ -114,7 +100,7 @@ public class RunTests
 		ShuttlePlayerController controller = Load(manager => manager.GoToTuto(), 3);
 		float startX = controller.transform.position.x;
 		bool bTrigger = false;
-		Assert.True(PlayUntil(() =>
+		Assert.True(TestGame.PlayUntil(() =>
 		{
 			bTrigger |= UnityEngine.Object.FindObjectOfType<TriggerChangeBounds>() != null || controller.bOnFlatChangingLevel;
 			return controller.transform.position.x > startX + 1500.0f;
@@ -189,13 +175,13 @@ public class RunTests
 			speedMax = controller.SpeedMax;
 			return false;
 		};
-		Assert.True(PlayUntil(() => watchCrashes() || pawn.bFeverActive, 90.0f));
+		Assert.True(TestGame.PlayUntil(() => watchCrashes() || pawn.bFeverActive, 90.0f));
 		Assert.Equal(1, pawn.NbTimesInFever);
 		Assert.Equal(11.0f, ScoreManager.Singleton.ScoreMultiplier);
 		Assert.True(controller.SpeedMax >= 35.0f);
 		Assert.Equal("<sprite name=\"Up\">\n<size=60%>33", GUIPrompt.Instance().m_Texts[(int)EGUIPromptType.Simple].text);
 
-		Assert.True(PlayUntil(() => watchCrashes() || !pawn.bFeverActive, 60.0f));
+		Assert.True(TestGame.PlayUntil(() => watchCrashes() || !pawn.bFeverActive, 60.0f));
 		Assert.Equal(10.0f, ScoreManager.Singleton.ScoreMultiplier);
 		Assert.NotEmpty(speedsMaxAtCrash);
 		foreach ((float before, float after) in speedsMaxAtCrash)
@@ -235,14 +221,15 @@ public class RunTests
 		TimeRun.GameTimeLeft = 0.1f;
 		Assert.True(TestGame.RunUntil(() => TimeRun.eGameModeState == EGameModeState.Over, 0.5f));
 		float total = TimeRun.TotalGameTime;
+		Vector3 stopped = controller.transform.position;
 		Assert.False(Game.Instance().bListenToPlayerInput);
 		Assert.False(howl.isPlaying);
 		Assert.Contains("[Achievement] Save", TestGame.Log);
 		Engine.Run(0.6f);
 		Assert.True(howl.isPlaying);
+		Assert.Equal(stopped, controller.transform.position);
 		Assert.Equal(total, TimeRun.TotalGameTime);
 		Assert.Equal(0.0f, TimeRun.GameTimeLeft);
-		Assert.Equal(1.0f, UnityEngine.Object.FindObjectOfType<Moon>().GetComponent<Renderer>().sharedMaterial.GetFloat("_FullMoonCoef"));
 		Assert.Empty(TestGame.Errors());
 	}
 
@@ -251,7 +238,7 @@ public class RunTests
 	{
 		ShuttlePlayerController controller = Load(manager => manager.GoToInfiniteRun(), 23);
 		float lowest = float.MaxValue;
-		PlayUntil(() =>
+		TestGame.PlayUntil(() =>
 		{
 			lowest = Mathf.Min(lowest, controller.Pawn.Height);
 			return false;

@@ -24,17 +24,6 @@ public class SceneryTests
 		return slope.GetComponentsInChildren<TreeObject>().Where(tree => tree.enabled && tree.transform.parent == slope.transform).ToList();
 	}
 
-	static void PlayUntil(System.Func<bool> condition, float seconds)
-	{
-		ShuttlePlayerController controller = ShuttlePlayerController.Instance();
-		Assert.True(TestGame.RunUntil(() =>
-		{
-			Input.SetMouseButton(0, controller.Rigidbody.velocity.y < 0.0f || controller.IsPausedBecause(EControllerPauseReason.WaitForPlayerStart));
-			return condition();
-		}, seconds));
-		Input.SetMouseButton(0, false);
-	}
-
 	[Fact]
 	public void TerritoryChangeHidesRecoloursRestartsAndShowsTheScenery()
 	{
@@ -46,7 +35,7 @@ public class SceneryTests
 		Assert.NotEmpty(TreesOut(dark));
 		Assert.All(TreesOut(dark), tree => Same(param.m_SlopeDark.m_SharedMaterial.color, tree.m_SpriteRenderer.color));
 
-		PlayUntil(background.IsChanging, 60.0f);
+		Assert.True(TestGame.PlayUntil(background.IsChanging, 60.0f));
 		float start = Time.time;
 		bool[] shown = { true, true, true };
 		List<string> flips = new List<string>();
@@ -108,7 +97,7 @@ public class SceneryTests
 		float darkStartX = dark.transform.position.x, pawnMoved = 0.0f, lastDeltaX = 0.0f;
 		IBackgroundChunk front = null;
 		Vector3 frontPosition = Vector3.zero;
-		PlayUntil(() =>
+		Assert.True(TestGame.PlayUntil(() =>
 		{
 			pawnMoved += lastDeltaX;
 			lastDeltaX = pawn.DeltaPosition.x;
@@ -155,7 +144,7 @@ public class SceneryTests
 				}
 			}
 			return Time.timeSinceLevelLoad > 16.0f;
-		}, 20.0f);
+		}, 20.0f));
 
 		Assert.Equal(0.7f * pawnMoved, dark.transform.position.x - darkStartX, 1);
 		Assert.True(nbRecycled >= 3 && mountains.transform.childCount <= chunksMax + 1, nbRecycled + " " + mountains.transform.childCount);
@@ -174,6 +163,8 @@ public class SceneryTests
 		Background background = StartTimeRun();
 		BackgroundParam param = background.m_BackgroundParams[0];
 		((GameMusic)GameMusic.Instance()).bPlayAudioEffect = false;
+		// A tint shows which colour dust 1 is built from.
+		background.m_WhiteAndColorProceduralParams.m_Dust1_S = 0.2f;
 		Color yellow = new Color(1.0f, 1.0f, 0.0f);
 		var schemes = new (EProceduralGenerationType, Color[])[]
 		{
@@ -241,7 +232,7 @@ public class SceneryTests
 			Assert.NotEqual(seed, particles.randomSeed);
 		}
 
-		TestGame.Play(5.0f);
+		TestGame.PlayUntil(() => false, 5.0f);
 		GMTimeRun timeRun = (GMTimeRun)GameModeManager.Singleton.CurrentGameMode;
 		timeRun.GameTimeLeft = 2.0f;
 		Engine.Frame();

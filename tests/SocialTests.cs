@@ -12,11 +12,6 @@ public class SocialTests
 
 	static int Count(string line) => TestGame.Log.Count(entry => entry.EndsWith(line));
 
-	static void Click(string name)
-	{
-		GameObject.Find(name).GetComponent<Button>().onClick.Invoke();
-	}
-
 	[Fact]
 	public void SignsInOnceThenReportsRevealedAndUnlockedGoalsWithAnOnlineId()
 	{
@@ -119,11 +114,11 @@ public class SocialTests
 		TestGame.Boot(5);
 		GameModeManager.Singleton.GoToTimeRun();
 		Engine.Run(0.5f);
-		TestGame.Play(4.0f);
+		TestGame.PlayUntil(() => false, 4.0f);
 		int score = ScoreManager.Singleton.LastScore();
 		Assert.True(score > 0);
 
-		Click("TwitterBtn");
+		TestGame.Click("TwitterBtn");
 		Assert.StartsWith("http://twitter.com/intent/tweet?text=I+reached+territory+1+with+" + score + "+points.+%23", Application.LastOpenedURL);
 		var (name, data) = Analytics.Events.Last();
 		Assert.Equal("Btn_TimeRun_Twitter", name);
@@ -133,7 +128,7 @@ public class SocialTests
 		button.SetActive(false);
 		button.SetActive(true);
 		int events = Analytics.Events.Count;
-		Click("TwitterBtn");
+		TestGame.Click("TwitterBtn");
 		Assert.Equal(events + 1, Analytics.Events.Count);
 		Assert.Empty(TestGame.Errors());
 	}
@@ -143,12 +138,12 @@ public class SocialTests
 	{
 		TestGame.Boot(6);
 		Engine.Run(0.1f);
-		Click("ShopBtn");
+		TestGame.Click("ShopBtn");
 		Engine.Run(0.6f);
 		Assert.Equal(1, Count("[Shop] purchase failed: full_game"));
 
 		Billing.Store.SetPaidForTest("full_game");
-		Click("ShopBtn");
+		TestGame.Click("ShopBtn");
 		Engine.Run(0.6f);
 		Assert.Equal(1, Count("[Shop] purchase succeeded: full_game"));
 		Assert.Equal(1, Count("[Shop] purchase failed: full_game"));

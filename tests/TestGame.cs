@@ -51,19 +51,36 @@ public static class TestGame
 	}
 
 	/// <summary>
-	/// Plays a time run as a player would: a finger down on the way down the hills, up on the way
-	/// up.
+	/// Plays a run as a player would until the condition holds or the time is up: a finger down on
+	/// the way down the hills, up on the way up; true when it held.
 	/// </summary>
-	public static void Play(float seconds)
+	public static bool PlayUntil(Func<bool> condition, float maxSeconds)
 	{
-		RunUntil(() =>
+		bool bHeld = RunUntil(() =>
 		{
 			ShuttlePlayerController controller = ShuttlePlayerController.Instance();
 			// A waiting shuttle starts on a new touch, so the finger goes up and down there.
 			Input.SetMouseButton(0, controller.IsPausedBecause(EControllerPauseReason.WaitForPlayerStart) ? Engine.FrameCount % 2 == 0 : controller.Rigidbody.velocity.y < 0.0f);
-			return false;
-		}, seconds);
+			return condition();
+		}, maxSeconds);
 		Input.SetMouseButton(0, false);
+		return bHeld;
+	}
+
+	/// <summary>
+	/// Starts the loaded run as a first touch does.
+	/// </summary>
+	public static void StartRun()
+	{
+		Engine.Run(0.5f);
+		Input.SetMouseButton(0, true);
+		Xunit.Assert.True(RunUntil(() => GameModeManager.Singleton.CurrentGameMode.eGameModeState == EGameModeState.Running, 5.0f));
+		Input.SetMouseButton(0, false);
+	}
+
+	public static void Click(string name)
+	{
+		GameObject.Find(name).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 	}
 
 	public static List<string> Errors()
