@@ -25,7 +25,7 @@ namespace UnityEngine
 		public AudioClip clip { get => m_Clip; set => m_Clip = value; }
 		public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
 		public bool loop { get => m_Loop; set => m_Loop = value; }
-		public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
+		public bool playOnAwake { set => m_PlayOnAwake = value; }
 		static float Now => Time.s_Time;
 		float Length => m_Clip == null ? 0 : m_Clip.length;
 		public bool isPlaying
