@@ -9,8 +9,8 @@ using System.Collections.Generic;
 public class Background : MonoBehaviour 
 {
     /// <summary>
-    /// Set in Awake and cleared in OnDestroy, so Instance() returns null before Awake and after
-    /// destruction.
+    /// Set in Awake and cleared in its own OnDestroy, so Instance() returns null before Awake and
+    /// after destruction, and an old background destroyed after a new one woke leaves the new one.
     /// </summary>
     private static Background m_Instance = null;
     public static Background Instance()
@@ -34,7 +34,8 @@ public class Background : MonoBehaviour
 	}
     private void OnDestroy()
     {
-        m_Instance = null;
+        if (m_Instance == this)
+            m_Instance = null;
     }
 
 	private void Start () 

@@ -40,9 +40,9 @@ public class Bird : PoolObject
 		}
 
 		Vector3 newScale = m_BirdRendererTrans.localScale;
-		// When the heading turns past 90 degrees, the sprite is mirrored on both axes so it does
-		// not fly upside down.
-		if (m_Transform.localRotation.eulerAngles.z > 90)
+		// When the heading turns past 90 degrees either way (euler angles between 90 and 270), the
+		// sprite is mirrored on both axes so it does not fly upside down.
+		if (m_Transform.localRotation.eulerAngles.z > 90 && m_Transform.localRotation.eulerAngles.z < 270)
 		{
 			newScale.x = -Mathf.Abs(newScale.x);
 			newScale.y = -Mathf.Abs(newScale.y);

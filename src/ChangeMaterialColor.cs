@@ -18,6 +18,7 @@ public class ChangeMaterialColor : MonoBehaviour
         if (bInstant)
         {
             m_Material.color = color;
+            m_bAnimating = false;
         }
         else
         {
@@ -49,7 +50,7 @@ public class ChangeMaterialColor : MonoBehaviour
 
             // SmoothStep clamps at 1 after one second, ending the animation on the exact target
             // colour.
-            if (percent == 0 || percent == 1)
+            if (percent == 1)
             {
                 m_bAnimating = false;
             }

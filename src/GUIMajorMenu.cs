@@ -6,6 +6,7 @@ public class GUIMajorMenu : MonoBehaviour
 	public Animator m_GuiAnimator;
 	
 	GUIMenu m_ActiveMenu;
+	bool m_bHiding;
 	public GUIMenu ActiveMenu
 	{
 		get { return m_ActiveMenu; }
@@ -18,8 +19,16 @@ public class GUIMajorMenu : MonoBehaviour
 
 	public void Show()
 	{
+		// A Show within the Hide delay turns the menu off at once, which stops the pending
+		// deactivation, and shows it again as after a finished Hide.
+		if(m_bHiding)
+		{
+			gameObject.SetActive(false);
+		}
+
 		if(!gameObject.activeSelf)
 		{
+			m_bHiding = false;
 			gameObject.SetActive(true);
 
 			if(m_GuiAnimator != null)
@@ -34,6 +43,7 @@ public class GUIMajorMenu : MonoBehaviour
 		if(gameObject.activeSelf)
 		{
 			// Hiding waits for the animation, so it runs as a coroutine.
+			m_bHiding = true;
 			StartCoroutine("HideInternal");
 		}
 	}

@@ -165,12 +165,10 @@ public class GameAchievement
 				break;
 				
 			case EGameAchievementState.UNLOCKED:
-				if(!IsIncremental())
-				{
-					UnityEngine.Debug.Log("[Achievement] Unlock " + m_Name.ToString());
-					if(achievementId != string.Empty)
-						Social.ReportProgress(achievementId, 100f, success => {});
-				}
+				// An unlock stays, whatever steps a new run has reset.
+				UnityEngine.Debug.Log("[Achievement] Unlock " + m_Name.ToString());
+				if(achievementId != string.Empty)
+					Social.ReportProgress(achievementId, 100f, success => {});
 				break;
 		}
 	}

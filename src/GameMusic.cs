@@ -227,12 +227,14 @@ public class GameMusic : MonoBehaviour
 
 	public void PlayNextMusic()
 	{
-		// Clears the muted state left by a finished fade-off so Update runs again.
+		// Clears the muted state left by a finished fade-off so Update runs again, and ends a
+		// fade-off still running so it does not fade out the new track.
 		if(m_bMute)
 		{
 			Stop();
 			m_bMute = false;
 		}
+		m_bFadeOff = false;
 
 		int newMusicIndex;
 		// Draws again until the track differs from the last one, unless there is only one track.
@@ -293,11 +295,14 @@ public class GameMusic : MonoBehaviour
 				sinerp = Mathf.Clamp(sinerp, 0.0f, m_InitialVolume);
 
 				m_CurrentAudioSource.volume = m_InitialVolume - sinerp;
+				// An old track still cross-fading goes down with the new one.
+				m_LastAudioSource.volume = Mathf.Min(m_LastAudioSource.volume, m_CurrentAudioSource.volume);
 
 				// If Music is stop (not muted);
 				if(m_CurrentAudioSource.volume <= 0.05f)
 				{
 					m_CurrentAudioSource.Stop();
+					m_LastAudioSource.Stop();
 					m_CurrentAudioSource.volume = m_InitialVolume;
 					m_bMute = true;
 					m_bFadeOff = false;

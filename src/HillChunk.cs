@@ -309,9 +309,9 @@ public class HillChunk : MonoBehaviour
 			if((Time.realtimeSinceStartup-timestarted) > 0.0001f)
 				return;
 
-			// The last u coordinate is handed to the owner so the next chunk's texture continues
-			// without a seam.
-			SlopeOwner.LastUVsX = m_UVs[m_UVs.Length-1].x;
+			// The last u coordinate, back in world units, is handed to the owner so the next chunk's
+			// texture continues without a seam.
+			SlopeOwner.LastUVsX = m_UVs[m_UVs.Length-1].x / s_InverseTextureSize;
 
 	        // Creation du mesh
 	        if(m_Keypoints[0].slopeParams.m_SharedMaterial)
@@ -330,6 +330,7 @@ public class HillChunk : MonoBehaviour
                 mesh.Clear();
                 mesh.vertices = m_Vertices;
                 mesh.triangles = m_Indices;
+                mesh.uv = m_UVs;
                 mesh.colors = m_Colors;
                 mesh.RecalculateBounds();
 	        }

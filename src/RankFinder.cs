@@ -26,8 +26,6 @@ public class RankFinder : MonoBehaviour
             // Today with Global scope ranks the user among all players for the current day.
             s_Leaderboard.timeScope = TimeScope.Today;
             s_Leaderboard.userScope = UserScope.Global;
-
-            LoadScores();
         }
         
         m_Text = GetComponent<Text>();

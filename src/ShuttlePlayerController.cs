@@ -286,7 +286,10 @@ public class ShuttlePlayerController : ShuttleController {
 
 	protected override void OnDestroy() {
 		base.OnDestroy();
-		s_Instance = null;
+		// A stale controller destroyed after a new one woke leaves the new one as the instance.
+		if(s_Instance == this) {
+			s_Instance = null;
+		}
 	}
 
 	void OnSetCameraPosition(bool bTeleport = false) {

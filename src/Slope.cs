@@ -331,8 +331,10 @@ public class Slope : IBackgroundLayer
 			{
 				MoveHillChunkBackToPool(m_HillChunks[0]);
 			}
-			// Delte keypoints to get from _point 0_ instead of last
+			// Delte keypoints to get from _point 0_ instead of last, and read them from the start
 			m_Keypoints.Clear();
+			m_IndexKeypoints = 1;
+			m_OffsetFromLastKeypoint = 0;
 			// Generate first point again
 			SlopeKeypoint keypointStart = new SlopeKeypoint(new Vector2(-m_Transform.position.x + GameCamera.Singleton.BoundScreenMinX, 0), 0, null);
 			keypointStart.slopeParams = slopeParams;

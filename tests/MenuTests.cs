@@ -93,7 +93,13 @@ public class MenuTests
 		Engine.Run(1.0f);
 		Music.ResumeGame();
 		Engine.Run(0.1f);
-		Track();
+		track = Track();
+		// A resume before the fade-off ends plays the next track.
+		Music.PauseGame();
+		Engine.Run(0.3f);
+		Music.ResumeGame();
+		Engine.Run(1.5f);
+		Assert.NotEqual(track, Track());
 		Assert.Empty(TestGame.Errors());
 	}
 
@@ -214,6 +220,13 @@ public class MenuTests
 		Assert.Empty(Effects());
 
 		major.Show();
+		Assert.True(major.gameObject.activeSelf);
+		Assert.Equal("Show", major.m_GuiAnimator.LastPlayed);
+		// A Show before the Hide ends keeps the menu shown.
+		major.Hide();
+		Engine.Run(0.5f);
+		major.Show();
+		Engine.Run(1.0f);
 		Assert.True(major.gameObject.activeSelf);
 		Assert.Equal("Show", major.m_GuiAnimator.LastPlayed);
 		Assert.Empty(TestGame.Errors());

@@ -159,7 +159,7 @@ public class RunTests
 	[Fact]
 	public void FeverRaisesTheMultiplierUntilTheStreakBreaks()
 	{
-		ShuttlePlayerController controller = Load(manager => manager.GoToTimeRun(), 3);
+		ShuttlePlayerController controller = Load(manager => manager.GoToTimeRun(), 4);
 		ShuttlePawn pawn = controller.Pawn;
 		Assert.Equal(10.0f, ScoreManager.Singleton.ScoreMultiplier);
 		Assert.Equal(30.0f, ScoreManager.Singleton.AddScoreAndMultiply(3.0f));

@@ -71,6 +71,9 @@ public class SceneryTests
 		Same(param.m_Sky, Camera.main.backgroundColor);
 		Same(param.m_SlopeMainShadeAbove, Slope.InstanceMainSlope().slopeParams.m_SharedMaterialShadeAbove.color);
 		Assert.Same(param.m_SlopeDark, dark.Keypoints[0].slopeParams);
+		HillChunk first = dark.getHillChunks()[0];
+		Assert.Equal(0.0f, first.OffsetFromFirstKeypoint);
+		Assert.Equal(dark.Keypoints[1].position.x - dark.Keypoints[0].position.x, first.getKeypoints()[1].position.x, 3);
 		Assert.All(dark.getHillChunks(), chunk => Assert.Same(param.m_SlopeDark.m_SharedMaterial, chunk.GetComponent<Renderer>().sharedMaterial));
 		Assert.NotEmpty(TreesOut(dark));
 		Assert.All(TreesOut(dark), tree => Same(param.m_SlopeDark.m_SharedMaterial.color, tree.m_SpriteRenderer.color));
@@ -132,6 +135,9 @@ public class SceneryTests
 			{
 				float outSince;
 				bool bWasOut = birdsOut.TryGetValue(bird, out outSince);
+				float heading = bird.transform.localRotation.eulerAngles.z;
+				if (bird.enabled && bWasOut && (heading < 60.0f || heading > 300.0f))
+					Assert.True(bird.m_BirdRendererTrans.localScale.x > 0.0f, "heading " + heading);
 				if (bird.enabled && !bWasOut)
 				{
 					birdsOut[bird] = Time.time;
@@ -152,6 +158,13 @@ public class SceneryTests
 		List<float> darkTrees = TreesOut(dark).Select(tree => tree.transform.localPosition.x).OrderBy(x => x).ToList();
 		for (int i = 1; i < darkTrees.Count; ++i)
 			Assert.InRange(darkTrees[i] - darkTrees[i - 1], 8.0f, 30.0f);
+		List<HillChunk> hills = main.getHillChunks();
+		for (int i = 1; i < hills.Count; ++i)
+		{
+			Vector2[] uv = hills[i - 1].GetComponent<MeshFilter>().sharedMesh.uv;
+			Assert.Equal(hills[i - 1].GetComponent<MeshFilter>().sharedMesh.vertices.Length, uv.Length);
+			Assert.Equal(uv[uv.Length - 1].x, hills[i].GetComponent<MeshFilter>().sharedMesh.uv[0].x, 3);
+		}
 		Assert.NotEmpty(lifetimes);
 		Assert.All(lifetimes, lifetime => Assert.InRange(lifetime, 4.0f, 4.02f));
 		Assert.Empty(TestGame.Errors());
@@ -187,6 +200,11 @@ public class SceneryTests
 				Same(expected[i], actual[i]);
 			Assert.False(background.m_LevelChangeAudioFx.isPlaying);
 		}
+		background.m_SkyChangeMaterialColor.StartChange(Color.blue, false);
+		Engine.Run(0.2f);
+		background.m_SkyChangeMaterialColor.StartChange(yellow, true);
+		Engine.Run(0.2f);
+		Same(yellow, Camera.main.backgroundColor);
 		Assert.Empty(TestGame.Errors());
 	}
 

@@ -25,6 +25,9 @@ public class SocialTests
 		PlayerPrefs.SetInt("AchievementVersion", 26);
 		PlayerPrefs.Save();
 		TestGame.Boot(1, bKeepPrefs: true);
+		// A run started before the sign-in ends resets the goals' steps; the unlock is still reported.
+		GameModeManager.Singleton.GoToTimeRun();
+		Assert.True(TestGame.PlayUntil(() => GameModeManager.Singleton.CurrentGameMode.eGameModeState == EGameModeState.Running, 0.4f));
 
 		SocialSignIn signIn = SocialSignIn.Instance();
 		Assert.True(signIn.IsLogingIn());
@@ -51,6 +54,7 @@ public class SocialTests
 		Assert.Equal("Connecting to the pack...", Rank);
 		Assert.True(TestGame.RunUntil(() => Rank.StartsWith("Today"), 2.0f));
 		Assert.Equal("Today: top 75% of the pack with 300 points.", Rank);
+		Assert.Equal(1, Count("RankFinder: loading scores"));
 		Assert.Empty(TestGame.Errors());
 	}
 
