@@ -392,7 +392,7 @@ public class Background : MonoBehaviour
         ShuttlePlayerController.Instance().OnLevelChange(backgroundParam.m_eLevel);
 
         // The change sound plays only with more than one level and audio effects on.
-        if(ShuttlePlayerController.Instance().Pawn.NbLevels > 1 && ((GameMusic)GameMusic.Instance()).bPlayAudioEffect)
+        if(ShuttlePlayerController.Instance().Pawn.NbLevels > 1 && GameMusic.Instance().bPlayAudioEffect)
             m_LevelChangeAudioFx.Play();
     
         m_bChanging = false;

@@ -34,13 +34,13 @@ public class GameAchievementManager : MonoBehaviour
 	{
 		// Goals come in groups of three by enum value, so the first active value v gives level
 		// round((v+3)/3): v=0 gives 1, v=27 gives 10. Throws if the active list is empty.
-		return Mathf.RoundToInt((int)((int)m_ActiveAchievements[0].m_Name + 3) / 3.0f);
+		return Mathf.RoundToInt(((int)m_ActiveAchievements[0].m_Name + 3) / 3.0f);
 	}
 	
 	public int GetScoreMultiplier()
 	{
 		// Same grouping, doubled and offset: level 1 gives x10, level 10 gives x28.
-		return 8 + Mathf.RoundToInt((int)((int)m_ActiveAchievements[0].m_Name + 3) / 3.0f * 2.0f);
+		return 8 + Mathf.RoundToInt(((int)m_ActiveAchievements[0].m_Name + 3) / 3.0f * 2.0f);
 	}
 	
 	/// <summary>

@@ -145,7 +145,7 @@ public class GameMusic : MonoBehaviour
 	{
 		if(bPlayAudioEffect)
 		{
-			GameObject obj = Instantiate(m_AudioEffectPrefab) as GameObject;
+			GameObject obj = Instantiate(m_AudioEffectPrefab);
 			AudioEffect effect = obj.GetComponent<AudioEffect>();
 			effect.PlayEffect(clip);
 		}

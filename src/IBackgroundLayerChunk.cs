@@ -58,7 +58,7 @@ public class IBackgroundLayerChunk : IBackgroundLayer
         }
         else
         {
-            GameObject newChunk = Object.Instantiate(m_BackgroundChunkPrefab) as GameObject;
+            GameObject newChunk = Object.Instantiate(m_BackgroundChunkPrefab);
             newChunk.transform.parent = transform;
             newChunk.transform.localPosition = Vector3.zero;
             newChunk.transform.localRotation = Quaternion.identity;

@@ -68,7 +68,7 @@ public class MasterGame : MonoBehaviour
 				bool useNAT = !Network.HavePublicAddress();
 				// NAT punch-through is used only when the device has no public address.
 				Network.InitializeServer(2, 25002, useNAT);
-				MasterServer.RegisterHost("W0.1", SystemInfo.deviceUniqueIdentifier.ToString());
+				MasterServer.RegisterHost("W0.1", SystemInfo.deviceUniqueIdentifier);
 			}
 		}
 	}

@@ -25,7 +25,7 @@ public class PoolObjectBank : MonoBehaviour {
 
 	void InstantiatePoolObject()
 	{
-		GameObject go = Instantiate(m_PoolObjectPrefab) as GameObject;
+		GameObject go = Instantiate(m_PoolObjectPrefab);
 		PoolObject poolObject = go.GetComponent<PoolObject>();
 		poolObject.PoolObjectBankOwner = this;
 		// New objects start in the pool, so OnMoveToPool runs before OnCreatedByPool.

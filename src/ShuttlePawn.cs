@@ -379,10 +379,10 @@ public class ShuttlePawn : MonoBehaviour
 		// upslope change this frame.
 		m_bSlopeWasDown = m_SlopeDirection.y <= 0;
 		
-		m_Slope.GetSlopeHeightDirectionBaseHeight( m_TransformParent.position.x - ((Component)m_Slope).transform.position.x, ref m_KeypointIndexSlopeMin, ref m_Height, ref m_SlopeDirection, ref m_BaseGroundHeight, ref m_PercentSlope );
+		m_Slope.GetSlopeHeightDirectionBaseHeight( m_TransformParent.position.x - m_Slope.transform.position.x, ref m_KeypointIndexSlopeMin, ref m_Height, ref m_SlopeDirection, ref m_BaseGroundHeight, ref m_PercentSlope );
 		// The slope returns surface height in slope space; this converts it to the pawn's height
 		// above that surface in world space.
-		m_Height = (m_TransformParent.position.y - m_Height) - ((Component)m_Slope).transform.position.y;
+		m_Height = (m_TransformParent.position.y - m_Height) - m_Slope.transform.position.y;
 		
 		if ( IsPlayerControlled() ) 
 		{

@@ -453,7 +453,7 @@ public class Slope : IBackgroundLayer
 		// The last span crosses the chunk's end. Example: distance 100 and the second-last
 		// keypoint at 80 leave an offset of 20 for the next chunk.
 		float distWeHanlde = hillChunkKeypoints[iKp - 2].position.x;
-		m_OffsetFromLastKeypoint = distance - distWeHanlde; ;
+		m_OffsetFromLastKeypoint = distance - distWeHanlde;
 		// IndexKeypoints needs to point to nexts keypoints so we can handle them on next frame
 		// infortunately since we kinda handle him twice we need to decrement it by one.
 		--m_IndexKeypoints;
@@ -629,9 +629,7 @@ public class Slope : IBackgroundLayer
 		float amplitude = (keypoint0.y - keypoint1.y) * 0.5f;
 		// Half-cosine from keypoint0.y at percent 0 to keypoint1.y at percent 1. Example: y 0 to 4
 		// gives 2 at the midpoint.
-		float ting = mid + amplitude * Mathf.Cos(Mathf.PI * percentSlope);
-
-		return ting;
+		return mid + amplitude * Mathf.Cos(Mathf.PI * percentSlope);
 	}
 
 	/// <summary>
@@ -646,8 +644,7 @@ public class Slope : IBackgroundLayer
 		// Base height
 		float posDiff = keypoint1.position.x - keypoint0.position.x;
 		float percent = Mathf.Clamp01((x - keypoint0.position.x) / posDiff);
-		float baseHeight = Mathf.Lerp(keypoint0.groundHeight, keypoint1.groundHeight, percent);
-		return baseHeight;
+		return Mathf.Lerp(keypoint0.groundHeight, keypoint1.groundHeight, percent);
 	}
 	/// <summary>
 	/// Gets the slope height.
@@ -661,8 +658,7 @@ public class Slope : IBackgroundLayer
 		// Base height
 		float posDiff = keypoint1.position.x - keypoint0.position.x;
 		percent = Mathf.Clamp01((x - keypoint0.position.x) / posDiff);
-		float baseHeight = Mathf.Lerp(keypoint0.groundHeight, keypoint1.groundHeight, percent);
-		return baseHeight;
+		return Mathf.Lerp(keypoint0.groundHeight, keypoint1.groundHeight, percent);
 	}
 
 	/// <summary>
@@ -688,9 +684,8 @@ public class Slope : IBackgroundLayer
 
 		// Measures the direction over a step of 10% of the span. Near the end the window is moved
 		// back so it stays inside the span.
-		const float constantepsilon = 0.100f;
+		const float eps = 0.100f;
 
-		float eps = constantepsilon;
 		float percentBetweenKeypointPlus2 = percentBetweenKeypoint + eps;
 		// clamp around 1.0f
 		if (percentBetweenKeypointPlus2 > 1.0f)
@@ -721,9 +716,8 @@ public class Slope : IBackgroundLayer
 		float mid = (keypoint0.y + keypoint1.y) * 0.5f;
 		float amplitude = (keypoint0.y - keypoint1.y) * 0.5f;
 
-		const float constantepsilon = 0.100f;
+		const float eps = 0.100f;
 
-		float eps = constantepsilon;
 		float percentBetweenKeypointPlus2 = percentBetweenKeypoint + eps;
 		// clamp around 1.0f
 		if (percentBetweenKeypointPlus2 > 1.0f)
@@ -784,7 +778,7 @@ public class Slope : IBackgroundLayer
 	void SpawnTriggerChangeLevel(float x, SlopeParams param)
 	{
 		// Spawn the trigger level change
-		GameObject go = Instantiate(m_ChangeLevelTriggerPrefab, new Vector3(x, 0.0f, 0.0f), Quaternion.identity) as GameObject;
+		GameObject go = Instantiate(m_ChangeLevelTriggerPrefab, new Vector3(x, 0.0f, 0.0f), Quaternion.identity);
 		TriggerChangeBackground trigger = go.GetComponent<TriggerChangeBackground>();
 		trigger.ChangeSlopeParams = param;
 	}
@@ -850,9 +844,9 @@ public class Slope : IBackgroundLayer
 			// INSTANTIATE MANAGEURS
 			foreach (var manager in keypoint.slopeParams.m_SpawnManager)
 			{
-				GameObject go = Instantiate(manager.gameObject) as GameObject;
+				GameObject go = Instantiate(manager.gameObject);
 				SpawnManager newManager = go.GetComponent<SpawnManager>();
-				go.gameObject.transform.parent = this.transform;
+				go.transform.parent = this.transform;
 				m_SpawnManagers.Add(newManager);
 				newManager.Reset(keypoint);
 			}
@@ -897,7 +891,7 @@ public class Slope : IBackgroundLayer
 		lastKeypoint.position.y = m_KeypointGenerator.KeypointUnitDistMultiplied.y;
 		m_KeypointGenerator.AddKeypoint(m_Keypoints, lastKeypoint);
 
-		GameObject go = Instantiate(m_ChangeBoundsTriggerPrefab, new Vector3(lastKeypoint.position.x, 0.0f, 0.0f), Quaternion.identity) as GameObject;
+		Instantiate(m_ChangeBoundsTriggerPrefab, new Vector3(lastKeypoint.position.x, 0.0f, 0.0f), Quaternion.identity);
 
 		// second one has a new level
 		lastKeypoint = new SlopeKeypoint(lastKeypoint);
@@ -911,7 +905,7 @@ public class Slope : IBackgroundLayer
 		lastKeypoint.position.x += m_KeypointGenerator.KeypointUnitDistMultiplied.x * 15.0f;
 		m_KeypointGenerator.AddKeypoint(m_Keypoints, lastKeypoint);
 
-		go = Instantiate(m_ChangeBoundsTriggerPrefab, new Vector3(lastKeypoint.position.x, 0.0f, 0.0f), Quaternion.identity) as GameObject;
+		Instantiate(m_ChangeBoundsTriggerPrefab, new Vector3(lastKeypoint.position.x, 0.0f, 0.0f), Quaternion.identity);
 
 		// reset the pseudorandom variations to get something else after the transition
 		m_KeypointGenerator.ResetRandomVariationsUp();

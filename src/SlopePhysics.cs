@@ -90,8 +90,8 @@ public class SlopePhysics : MonoBehaviour {
 				// each collider covers about 50 units.
 				float offsetDivision = m_DistanceKeypoints / s_NbSegmentsPhysics;
 
-				SlopeKeypoint keypointA = m_SlopeOwner.Keypoints[m_LastKeypointIndex]; ;
-				SlopeKeypoint keypointB = m_SlopeOwner.Keypoints[++m_LastKeypointIndex]; ;
+				SlopeKeypoint keypointA = m_SlopeOwner.Keypoints[m_LastKeypointIndex];
+				SlopeKeypoint keypointB = m_SlopeOwner.Keypoints[++m_LastKeypointIndex];
 
 				float distKeypointAB = keypointB.position.x - keypointA.position.x;
 				float middleKeypointABY = (keypointA.position.y + keypointB.position.y) * 0.5f;
