@@ -12,10 +12,10 @@ public class Background : MonoBehaviour
     /// Set in Awake and cleared in its own OnDestroy, so Instance() returns null before Awake and
     /// after destruction, and an old background destroyed after a new one woke leaves the new one.
     /// </summary>
-    private static Background m_Instance = null;
+    private static Background s_Instance = null;
     public static Background Instance()
     {
-        return m_Instance;
+        return s_Instance;
     }
 
     /// <summary>
@@ -30,12 +30,12 @@ public class Background : MonoBehaviour
 	// Use this for initialization
     private void Awake() 
     {
-        m_Instance = this;
+        s_Instance = this;
 	}
     private void OnDestroy()
     {
-        if (m_Instance == this)
-            m_Instance = null;
+        if (s_Instance == this)
+            s_Instance = null;
     }
 
 	private void Start () 

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// </summary>
 public class GUIAchievementUnlocked : MonoBehaviour 
 {
-	static GUIAchievementUnlocked m_Instance = null;
+	static GUIAchievementUnlocked s_Instance = null;
 
 	public Image m_Background;
 	public Text m_Text;
@@ -17,12 +17,12 @@ public class GUIAchievementUnlocked : MonoBehaviour
 
 	public static GUIAchievementUnlocked Instance()
 	{
-		return m_Instance;
+		return s_Instance;
 	}
 
 	void Awake()
 	{
-		m_Instance = this;
+		s_Instance = this;
 
 		SetUIActive(false);
 	}

@@ -11,7 +11,7 @@ using UnityEngine.SocialPlatforms;
 /// </summary>
 public class GameAchievementManager : MonoBehaviour 
 {
-	static GameAchievementManager m_Instance = null;
+	static GameAchievementManager s_Instance = null;
 	
     int m_Version = 26;
 
@@ -103,7 +103,7 @@ public class GameAchievementManager : MonoBehaviour
 	void Awake()
 	{
 		// Must be set before LoadLevel so callers through Instance() work during setup.
-		m_Instance = this;
+		s_Instance = this;
 		
 		// Reset
 		LoadLevel(false);
@@ -377,6 +377,6 @@ public class GameAchievementManager : MonoBehaviour
 	
 	public static GameAchievementManager Instance()
 	{
-		return m_Instance;
+		return s_Instance;
 	}
 }

@@ -9,16 +9,16 @@ public class MasterGame : MonoBehaviour
 	public bool m_bAllowMultiplayer = false;
 	public GameObject m_NetworkManagerPrefab;
 
-	static MasterGame m_Instance = null;
+	static MasterGame s_Instance = null;
 
 	public static MasterGame Instance()
 	{
-		return m_Instance;
+		return s_Instance;
 	}
 
 	void Awake() 
 	{
-		m_Instance = this;
+		s_Instance = this;
 	}
 
 	void Start () 

@@ -14,18 +14,18 @@ public class RankFinder : MonoBehaviour
     string m_RankStr = "Connecting to the pack...";
 
 
-    ILeaderboard s_Leaderboard = null;
+    ILeaderboard m_Leaderboard = null;
     private Text m_Text = null;
 
     void Start ()
     {
-        if (s_Leaderboard == null)
+        if (m_Leaderboard == null)
         {
-            s_Leaderboard = Social.CreateLeaderboard();
-            s_Leaderboard.id = "LEADERBOARD_ID";
+            m_Leaderboard = Social.CreateLeaderboard();
+            m_Leaderboard.id = "LEADERBOARD_ID";
             // Today with Global scope ranks the user among all players for the current day.
-            s_Leaderboard.timeScope = TimeScope.Today;
-            s_Leaderboard.userScope = UserScope.Global;
+            m_Leaderboard.timeScope = TimeScope.Today;
+            m_Leaderboard.userScope = UserScope.Global;
         }
         
         m_Text = GetComponent<Text>();
@@ -75,7 +75,7 @@ public class RankFinder : MonoBehaviour
     {
         m_RankStr = "Finding your rank in the pack...";
         Debug.Log("[Social] RankFinder: loading scores");
-        s_Leaderboard.LoadScores((bool result) =>
+        m_Leaderboard.LoadScores((bool result) =>
         {
             if (result == true)
             {
@@ -83,7 +83,7 @@ public class RankFinder : MonoBehaviour
 
                 // A zero range would break the percentage below; a rank of 0 or less means no
                 // score today.
-                if( s_Leaderboard.maxRange == 0 || s_Leaderboard.localUserScore == null || s_Leaderboard.localUserScore.rank <= 0 )
+                if( m_Leaderboard.maxRange == 0 || m_Leaderboard.localUserScore == null || m_Leaderboard.localUserScore.rank <= 0 )
                 {
                     m_RankStr = "Hello young cub, how far can you run today?";
                 }
@@ -91,8 +91,8 @@ public class RankFinder : MonoBehaviour
                 {
                     // Rank as a share of the range, clamped to 1..100: rank 9 of 250 gives 3.6,
                     // shown as 4; rank 1 of 1000 gives 0.1, clamped to 1.
-                    int l_Rank = Mathf.Clamp(Mathf.RoundToInt((s_Leaderboard.localUserScore.rank / (float)s_Leaderboard.maxRange) * 100), 1, 100);
-                    m_RankStr = "Today: top " + l_Rank + "% of the pack with " + s_Leaderboard.localUserScore.value + " points.";
+                    int l_Rank = Mathf.Clamp(Mathf.RoundToInt((m_Leaderboard.localUserScore.rank / (float)m_Leaderboard.maxRange) * 100), 1, 100);
+                    m_RankStr = "Today: top " + l_Rank + "% of the pack with " + m_Leaderboard.localUserScore.value + " points.";
                 }
                 
             }
